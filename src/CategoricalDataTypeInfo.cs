@@ -1,11 +1,9 @@
 using System;
 using Csla;
-using Csla.DataPortalClient;
 using Csla.Data.EntityFrameworkCore;
 using CommonStrings = Dravidor.Business.StringsBiz;
 using Dravidor.Business;
 using Dravidor.Business.Csla;
-using Dravidor.Cooperative.GeneratedCode;
 using Dravidor.Data;
 using Dravidor.Data.Ef;
 

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Csla;
 using Csla.Data.EntityFrameworkCore;
-using Csla.Serialization;
 using Dravidor.Business;
 using Dravidor.Business.Csla;
 using Dravidor.Cooperative.DalEf;

@@ -455,7 +455,7 @@ namespace Dravidor.Cooperative.Business
         private const decimal INCH_IN_CM = 2.54m;
         public static void SetPrinterSettings(this ExcelWorksheet worksheet, PaperSizeEnum paperSize, PageOrientationEnum orientation, int rowIndexPrintTitles)
         {
-            worksheet.SetPrinterSettings(paperSize, orientation, rowIndexPrintTitles);
+            worksheet.SetPrinterSettings((ePaperSize)paperSize, (eOrientation)orientation, rowIndexPrintTitles);
         }
 
         public static void SetPrinterSettings(this ExcelWorksheet worksheet, eOrientation orientation, int rowIndexPrintTitles)
@@ -473,7 +473,7 @@ namespace Dravidor.Cooperative.Business
 
         public static void SetPrinterSettings(this ExcelWorksheet worksheet, PaperSizeEnum paperSize, PageOrientationEnum orientation, ExcelAddress printTitles)
         {
-            worksheet.SetPrinterSettings(paperSize, orientation, printTitles);
+            worksheet.SetPrinterSettings((ePaperSize)paperSize, (eOrientation)orientation, printTitles);
         }
 
         public static void SetPrinterSettings(this ExcelWorksheet worksheet, ePaperSize paperSize, eOrientation orientation, ExcelAddress printTitles)

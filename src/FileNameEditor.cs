@@ -3,7 +3,6 @@ using System.IO;
 using System.ComponentModel.DataAnnotations;
 
 using Csla;
-using Csla.Serialization;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 

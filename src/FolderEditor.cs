@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using Csla;
+using Csla.Core;
 using Csla.Data;
 using Csla.Rules;
 using Csla.Rules.CommonRules;

@@ -25,7 +25,7 @@ namespace Dravidor.Cooperative.Business
 			return Dravidor.Business.DisplayValueItems.GetSortedList<FolderTypeAPJ>(GetFriendlyName);
 		}
 
-		public static bool ScanForRelativePath(string path, string projectDrive, string projectFolder, string jobDrive, string jobFolder, out FolderTypeAPJ folderType, out string relativePath)
+		public static bool ScanForRelativePath(this string path, string projectDrive, string projectFolder, string jobDrive, string jobFolder, out FolderTypeAPJ folderType, out string relativePath)
 		{
 			FolderTypeAPSJ upc;
 			// The job entries are checked first, so a path under both the job and project folders

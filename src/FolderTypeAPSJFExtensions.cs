@@ -31,20 +31,22 @@ namespace Dravidor.Cooperative.Business
                 case FolderTypeAPSJF.Absolute:
                     return StringsScb.AbsolutePath;
                 case FolderTypeAPSJF.ServerRelative:
+                case FolderTypeAPSJF.ServerDriveRelative:
                     displayFolderType = StringsScb.Server;
                     break;
                 case FolderTypeAPSJF.ProjectRelative:
+                case FolderTypeAPSJF.ProjectDriveRelative:
                     displayFolderType = Dravidor.Business.StringsBiz.Project;
                     break;
 				case FolderTypeAPSJF.JobRelative:
+				case FolderTypeAPSJF.JobDriveRelative:
 					displayFolderType = StringsScb.Job;
 					break;
 				case FolderTypeAPSJF.SiteFolderRelative:
 					displayFolderType = StringsScb.SiteFolder;
 					break;
             }
-            // Every value other than Absolute needs a case above; otherwise displayFolderType
-            // stays null and ToLower throws.
+            // A drive-relative value reads as relative to the folder whose drive it is.
             return string.Format(StringsScb.RelativeTo0, displayFolderType.ToLower());
 		}
 

@@ -6,7 +6,6 @@ using System.ComponentModel.DataAnnotations;
 using Csla;
 using Dravidor.Business;
 using Dravidor.Business.Csla;
-using Dravidor.Business.Attributes;
 using Dravidor.Cooperative.DalEf;
 using Dravidor.Data.Ef;
 

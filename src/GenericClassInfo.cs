@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using Csla;
 using Dravidor.Business;
 using Dravidor.Business.Csla;
-using Dravidor.Business.Attributes;
 using Dravidor.Cooperative.DalEf;
 
 

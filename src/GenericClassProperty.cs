@@ -47,7 +47,7 @@ namespace Dravidor.Cooperative.Business
     protected override string FriendlyNamePlural { get { return Dravidor.Business.StringsBiz.Properties; } }
 
     public string PropertyTypeName { get; private set; }
-    public Dravidor.Business.DataTypeEnum PropertyTypeDataType { get; private set; }
+    public DataTypeEnum PropertyTypeDataType { get; private set; }
     public Guid CategoricalDataTypeId { get; private set; }
     public string CategoricalDataTypeName { get; private set; }
     public bool CategoricalDataTypeIsFlags { get; private set; }
@@ -73,7 +73,7 @@ namespace Dravidor.Cooperative.Business
       get { return PropertyTypeName; }
     }
 
-    Dravidor.Business.DataTypeEnum IPropertyType.DataType
+    DataTypeEnum IPropertyType.DataType
     {
       get { return PropertyTypeDataType; }
     }
@@ -111,12 +111,12 @@ namespace Dravidor.Cooperative.Business
 
     public bool IsDataTypeInteger
     {
-      get { return PropertyTypeDataType == Dravidor.Business.DataTypeEnum.Integer; }
+      get { return PropertyTypeDataType == DataTypeEnum.Integer; }
     }
 
     public bool IsDataTypeDecimal
     {
-      get { return PropertyTypeDataType == Dravidor.Business.DataTypeEnum.Decimal; }
+      get { return PropertyTypeDataType == DataTypeEnum.Decimal; }
     }
 
     public bool IsDataTypeString

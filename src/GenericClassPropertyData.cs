@@ -10,7 +10,7 @@ namespace Dravidor.Cooperative.Business
     public Dravidor.Cooperative.DalEf.GenericClassProperty GenericClassProperty { get; set; }
     public Guid PropertyTypeId { get; set; }
     public string PropertyTypeName { get; set; }
-    public Dravidor.Business.DataTypeEnum PropertyTypeDataType { get; set; }
+    public DataTypeEnum PropertyTypeDataType { get; set; }
     /// <summary>
     /// Null when the type is not categorical. The fetch turns it into a Guid value.
     /// </summary>

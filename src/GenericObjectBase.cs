@@ -477,7 +477,7 @@ namespace Dravidor.Cooperative.Business
                 return;
             switch (property.PropertyTypeDataType)
             {
-                case DataTypeEnum.DateTime:
+                case DataTypeEnum.Date:
                     // A value that Convert.ToDateTime rejects is swallowed, so the previous date
                     // stays in place.
                     try
@@ -488,15 +488,15 @@ namespace Dravidor.Cooperative.Business
                     break;
                 // Text-like kinds, including file and image fields, are all stored as the string
                 // form of the value.
-                case DataTypeEnum.String:
+                case DataTypeEnum.Text:
                 case DataTypeEnum.MultilineText:
-                case DataTypeEnum.File:
-                case DataTypeEnum.Image:
+                case DataTypeEnum.Url:
+                case DataTypeEnum.ImageUrl:
                     property.StringValue = value.ToString();
                     break;
                 case DataTypeEnum.Bool:
-                case DataTypeEnum.CategoricalYesNo:
-                case DataTypeEnum.CategoricalTrueFalse:
+                case DataTypeEnum.BoolYesNo:
+                case DataTypeEnum.BoolOnOff:
                     // A value that Convert.ToBoolean rejects is swallowed, leaving the previous
                     // flag.
                     try
@@ -508,7 +508,7 @@ namespace Dravidor.Cooperative.Business
                 // List-type categorical fields store the integer of the chosen item. Parsing uses
                 // the string form, so both 3 and "3" are accepted.
                 case DataTypeEnum.Integer:
-                case DataTypeEnum.CategoricalList:
+                case DataTypeEnum.Categorical:
                     int intValue;
                     if (Int32.TryParse(value.ToString(), out intValue))
                         property.IntegerValue = intValue;
@@ -521,7 +521,7 @@ namespace Dravidor.Cooperative.Business
                         property.DecimalValue = dblValue;
                     break;
                 // A field that references another generic object stores that object's Guid.
-                case DataTypeEnum.GenericObject:
+                case DataTypeEnum.Guid:
                     Guid guidValue;
                     if (Guid.TryParse(value.ToString(), out guidValue))
                         property.GuidValue = guidValue;

@@ -92,15 +92,15 @@ namespace Dravidor.Cooperative.Business
             {
                 case DataTypeEnum.Date: return DateTimeValue;
 
-                case DataTypeEnum.AlphaNumeric:
-                case DataTypeEnum.AlphaNumericEncrypted:
+                case DataTypeEnum.MultilineText:
+                case DataTypeEnum.Url:
                 case DataTypeEnum.Text:
-                case DataTypeEnum.EmailAddress:
-                case DataTypeEnum.CategoricalDataType: return StringValue;
+                case DataTypeEnum.ImageUrl:
+                case DataTypeEnum.Categorical: return StringValue;
 
-                case DataTypeEnum.Boolean:
-                case DataTypeEnum.YesNo:
-                case DataTypeEnum.TrueFalse: return BoolValue;
+                case DataTypeEnum.BoolOnOff:
+                case DataTypeEnum.BoolYesNo:
+                case DataTypeEnum.Bool: return BoolValue;
 
                 case DataTypeEnum.Integer: return IntegerValue;
 
@@ -150,11 +150,11 @@ namespace Dravidor.Cooperative.Business
                     // empty, so string consumers never see null.
                     case DataTypeEnum.Date: DateTimeValue = DateTime.Today; break;
 
-                    case DataTypeEnum.AlphaNumeric:
-                    case DataTypeEnum.AlphaNumericEncrypted:
+                    case DataTypeEnum.MultilineText:
+                    case DataTypeEnum.Url:
                     case DataTypeEnum.Text:
-                    case DataTypeEnum.EmailAddress:
-                    case DataTypeEnum.CategoricalDataType: StringValue = string.Empty; break;
+                    case DataTypeEnum.ImageUrl:
+                    case DataTypeEnum.Categorical: StringValue = string.Empty; break;
                 }
             }
             else
@@ -178,7 +178,7 @@ namespace Dravidor.Cooperative.Business
             // For categorical types, the stored integer is mapped to its display text, and that
             // text overwrites StringValue. This needs a CategoricalDataTypeId on the property
             // type; .Value throws if it is missing.
-            if (PropertyTypeDataType == DataTypeEnum.CategoricalDataType)
+            if (PropertyTypeDataType == DataTypeEnum.Categorical)
             {
                 DalEf.CategoricalDataType categoricalDataType = results.CategoricalDataTypes[propertyType.CategoricalDataTypeId.Value];
                 DalEfCategoricalDataTypeValues dalEfCategoricalDataTypeValues = results.CategoricalDataTypeValues[categoricalDataType.Id];

@@ -1,7 +1,6 @@
 using Csla;
 using Dravidor.Business;
 using Dravidor.Business.Csla;
-using Dravidor.SqlClient.Csla;
 using System;
 using System.Linq;
 
@@ -41,19 +40,18 @@ namespace Dravidor.Cooperative.Business
             switch (PropertyTypeDataType)
             {
                 case DataTypeEnum.Date: return this.DateTimeValue;
-                case DataTypeEnum.String: 
-                case DataTypeEnum.Html:
-                case DataTypeEnum.Memo:
-                case DataTypeEnum.NotSet:
+                case DataTypeEnum.Text:
+                case DataTypeEnum.MultilineText:
+                case DataTypeEnum.ImageUrl:
                 case DataTypeEnum.Url:
                     return this.StringValue;
-                case DataTypeEnum.Yes:
-                case DataTypeEnum.YesNo:
-                case DataTypeEnum.YesNoBlank:
+                case DataTypeEnum.Bool:
+                case DataTypeEnum.BoolYesNo:
+                case DataTypeEnum.BoolOnOff:
                     return this.BoolValue;
                 case DataTypeEnum.Integer: return this.IntegerValue;
                 case DataTypeEnum.Decimal: return this.DecimalValue;
-                case DataTypeEnum.UniqueIdentifier: return this.GuidValue;
+                case DataTypeEnum.Guid: return this.GuidValue;
             }
 
             return null;
@@ -97,7 +95,7 @@ namespace Dravidor.Cooperative.Business
             Name = name;
             // With the String kind and an empty value, GetValueString returns an empty string, so
             // the fallback overload shows its fallback text.
-            PropertyTypeDataType = DataTypeEnum.String;
+            PropertyTypeDataType = DataTypeEnum.Text;
             StringValue = string.Empty;
         }
 

@@ -6,10 +6,7 @@ namespace Dravidor.Cooperative.Business
 	using Csla;
 	using Csla.Rules;
 	using Csla.Data;
-	using Dravidor.Cooperative.Business.Poco;
 	using Dravidor.Business;
-	using Dravidor.Business.Properties;
-	using Dravidor.Poco;
 	using Dravidor.Business.Csla;
 	using Dravidor.Data.Ef;
 	using Dravidor.Cooperative.DalEf;

@@ -248,7 +248,7 @@ namespace Dravidor.Cooperative.Business
 			get { return GetProperty(DateTimeValueProperty, m_dateTimeValue); }
 			set
 			{
-				if (PropertyTypeDataType == DataTypeEnum.DateTime)
+				if (PropertyTypeDataType == DataTypeEnum.Date)
 					SetProperty(DateTimeValueProperty, ref m_dateTimeValue, value);
 			}
 		}
@@ -271,15 +271,15 @@ namespace Dravidor.Cooperative.Business
 		{
 			switch (PropertyTypeDataType)
 			{
-				case DataTypeEnum.DateTime:
+				case DataTypeEnum.Date:
 					return m_dateTimeValue;
 
-				case DataTypeEnum.HtmlString:
+				case DataTypeEnum.MultilineText:
 					return new SortValueItem(m_stringValue);
 
-				case DataTypeEnum.String:
-				case DataTypeEnum.Password:
-				case DataTypeEnum.EMail:
+				case DataTypeEnum.Text:
+				case DataTypeEnum.Url:
+				case DataTypeEnum.ImageUrl:
 					return m_stringValue;
 
 				case DataTypeEnum.Bool:
@@ -296,7 +296,7 @@ namespace Dravidor.Cooperative.Business
 				case DataTypeEnum.Guid:
 					return m_guidValue;
 
-				case DataTypeEnum.CategoricalInteger:
+				case DataTypeEnum.Categorical:
 					return m_integerValue;
 
 				default:
@@ -308,15 +308,15 @@ namespace Dravidor.Cooperative.Business
 		{
 			switch (PropertyTypeDataType)
 			{
-				case DataTypeEnum.DateTime:
+				case DataTypeEnum.Date:
 					return m_dateTimeValue;
 
-				case DataTypeEnum.HtmlString:
+				case DataTypeEnum.MultilineText:
 					return new SortValueItem(m_stringValue);
 
-				case DataTypeEnum.String:
-				case DataTypeEnum.Password:
-				case DataTypeEnum.EMail:
+				case DataTypeEnum.Text:
+				case DataTypeEnum.Url:
+				case DataTypeEnum.ImageUrl:
 					return m_stringValue;
 
 				case DataTypeEnum.Bool:
@@ -333,7 +333,7 @@ namespace Dravidor.Cooperative.Business
 				case DataTypeEnum.Guid:
 					return m_guidValue;
 
-				case DataTypeEnum.CategoricalInteger:
+				case DataTypeEnum.Categorical:
 					return GetValueString(string.Empty);
 
 				default:
@@ -347,7 +347,7 @@ namespace Dravidor.Cooperative.Business
 
 			switch (PropertyTypeDataType)
 			{
-				case DataTypeEnum.CategoricalInteger:
+				case DataTypeEnum.Categorical:
 					var dataTypeId = CategoricalDataTypeId;
 					CategoricalDataType categoricalDataType = CategoricalDataType.GetCategoricalDataType(dataTypeId);
 					value = categoricalDataType.ToValue(m_integerValue);
@@ -371,14 +371,14 @@ namespace Dravidor.Cooperative.Business
 			if (PropertyTypeDataType == copyFrom.PropertyTypeDataType)
 				switch (PropertyTypeDataType)
 				{
-					case DataTypeEnum.DateTime:
+					case DataTypeEnum.Date:
 						DateTimeValue = copyFrom.m_dateTimeValue;
 						break;
 
-					case DataTypeEnum.String:
-					case DataTypeEnum.Password:
-					case DataTypeEnum.EMail:
-					case DataTypeEnum.HtmlString:
+					case DataTypeEnum.Text:
+					case DataTypeEnum.Url:
+					case DataTypeEnum.ImageUrl:
+					case DataTypeEnum.MultilineText:
 						StringValue = copyFrom.m_stringValue;
 						break;
 
@@ -389,7 +389,7 @@ namespace Dravidor.Cooperative.Business
 						break;
 
 					case DataTypeEnum.Integer:
-					case DataTypeEnum.CategoricalInteger:
+					case DataTypeEnum.Categorical:
 						IntegerValue = copyFrom.m_integerValue;
 						break;
 
@@ -411,15 +411,15 @@ namespace Dravidor.Cooperative.Business
 
 				switch (PropertyTypeDataType)
 				{
-					case DataTypeEnum.DateTime:
+					case DataTypeEnum.Date:
 						if (DateTime.TryParse(value, out DateTime dateTimeValue))
 							DateTimeValue = dateTimeValue;
 						return;
 
-					case DataTypeEnum.String:
-					case DataTypeEnum.Password:
-					case DataTypeEnum.EMail:
-					case DataTypeEnum.HtmlString:
+					case DataTypeEnum.Text:
+					case DataTypeEnum.Url:
+					case DataTypeEnum.ImageUrl:
+					case DataTypeEnum.MultilineText:
 						StringValue = value;
 						return;
 
@@ -437,7 +437,7 @@ namespace Dravidor.Cooperative.Business
 						return;
 
 					case DataTypeEnum.Integer:
-					case DataTypeEnum.CategoricalInteger:
+					case DataTypeEnum.Categorical:
 						if (long.TryParse(value, out long integerValue))
 							IntegerValue = integerValue;
 						return;
@@ -740,14 +740,14 @@ namespace Dravidor.Cooperative.Business
 
 			switch (PropertyTypeDataType)
 			{
-				case DataTypeEnum.DateTime:
+				case DataTypeEnum.Date:
 					data.DateTimeValue = m_dateTimeValue;
 					break;
 
-				case DataTypeEnum.String:
-				case DataTypeEnum.Password:
-				case DataTypeEnum.EMail:
-				case DataTypeEnum.HtmlString:
+				case DataTypeEnum.Text:
+				case DataTypeEnum.Url:
+				case DataTypeEnum.ImageUrl:
+				case DataTypeEnum.MultilineText:
 					data.StringValue = m_stringValue;
 					break;
 
@@ -758,7 +758,7 @@ namespace Dravidor.Cooperative.Business
 					break;
 
 				case DataTypeEnum.Integer:
-				case DataTypeEnum.CategoricalInteger:
+				case DataTypeEnum.Categorical:
 					data.IntegerValue = m_integerValue;
 					break;
 

@@ -2,7 +2,6 @@
 namespace Dravidor.Cooperative.Business
 {
 	using System;
-	using Csla.Security;
 	using Csla.Rules;
 	using Csla.Rules.CommonRules;
 

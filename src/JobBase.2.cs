@@ -205,19 +205,19 @@ namespace Dravidor.Cooperative.Business
           var dbJob = ctx.DbContext.JobBases.Where(j => j.Id == Id)
             .Select(j => new
               {
-              JobFolderType = (FolderTypeAR)j.FolderType,
+              JobFolderType = (FolderTypeARF)j.FolderType,
               JobFolder = j.Folder,
               ProjectFolderType = (FolderTypeAF)j.ProjectBase.FolderType,
-              ProjectFolder = j.ProjectBase.Folder
+              ProjectFolder = j.ProjectBase.Folder,
+              j.ProjectBase.JobsFolder
               })
             .FirstOrDefault();
 
           // FirstOrDefault gives null for an unknown id, so this line throws a
           // NullReferenceException instead of returning an empty path.
           var dbProjectFolder = new FolderAF(dbJob.ProjectFolderType, dbJob.ProjectFolder);
-          // The job folder is resolved against the project's folder path, so a job setting can
-          // depend on where its project lives.
-          Result = dbJob.JobFolderType.GetPath(dbJob.JobFolder, dbProjectFolder.FolderPath);
+          // The job folder is resolved against the project's jobs folder, as JobBase.FolderPath does.
+          Result = dbJob.JobFolderType.GetPath(dbJob.JobFolder, System.IO.Path.Combine(dbProjectFolder.FolderPath, dbJob.JobsFolder));
           }
         }
 

@@ -5,7 +5,6 @@ using Dravidor.Business;
 using Dravidor.Business.Csla;
 using Csla;
 using Csla.Data.EntityFrameworkCore;
-using Dravidor.Business.Csla.Helpers;
 using Dravidor.Cooperative.DalEf;
 using System.IO;
 

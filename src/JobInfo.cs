@@ -3,7 +3,6 @@ using Dravidor.Business;
 using Dravidor.Business.Csla;
 using Csla;
 using System.ComponentModel.DataAnnotations;
-using Dravidor.Business.Csla.Helpers;
 using System.IO;
 
 namespace Dravidor.Cooperative.Business

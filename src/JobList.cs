@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 
 using Microsoft.EntityFrameworkCore;
 using Csla;
-using Csla.Server;
-using Csla.Serialization;
 
 using Dravidor.Business.Csla;
 using Dravidor.Cooperative.DalEf;

@@ -563,6 +563,19 @@ namespace Dravidor.Cooperative.Business
 
             private CommandGetFilePath(Guid id) { Create(id); }
             public CommandGetFilePath() { }
+
+            protected override void DataPortal_Execute()
+            {
+                using (var ctx = DbContextManager<EfDbContext>.GetManager(ConnectionStringHelper.ConnectionString))
+                {
+                    // An unknown id leaves Result null.
+                    var model = ctx.DbContext.ModelBases.SingleOrDefault(m => m.Id == Id);
+                    if (model == null) return;
+                    var job = ctx.DbContext.JobBases.Single(j => j.Id == model.JobId);
+                    var project = ctx.DbContext.ProjectBases.Single(p => p.Id == job.ProjectId);
+                    Result = GetFilePath((FolderTypeAPJ)model.FolderType, model.FileName, (FolderTypeAF)project.FolderType, project.Folder, project.JobsFolder, (FolderTypeARF)job.FolderType, job.Folder);
+                }
+            }
         }
         #endregion
         #region Get JobId for a ModelBase

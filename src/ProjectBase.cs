@@ -10,7 +10,7 @@ using Dravidor.Business.Csla;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
 using System.IO;
-using System.DumpExtensions;
+using Csla.Core;
 
 
 namespace Dravidor.Cooperative.Business

@@ -5,6 +5,7 @@ using Dravidor.Data.Ef;
 using Csla.Data.EntityFrameworkCore;
 using System.Transactions;
 using Dravidor.Cooperative.DalEf;
+using Microsoft.EntityFrameworkCore;
 
 namespace Dravidor.Cooperative.Business
 {

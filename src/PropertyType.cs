@@ -41,7 +41,7 @@ namespace Dravidor.Cooperative.Business
     }
     public static readonly PropertyInfo<string> NameProperty = RP<string>(p => p.Name, StringsBiz.Name);
 
-    DataTypeEnum m_dataType = DataTypeEnum.Varchar;
+    DataTypeEnum m_dataType = DataTypeEnum.Text;
     public DataTypeEnum DataType
     {
       get { return GetProperty(DataTypeProperty, m_dataType); }
@@ -50,7 +50,7 @@ namespace Dravidor.Cooperative.Business
         SetProperty(DataTypeProperty, ref m_dataType, value);
         // Leaving Empty clears the categorical id, so a basic data type never keeps a stale
         // category.
-        if (m_dataType != DataTypeEnum.Empty)
+        if (m_dataType != DataTypeEnum.Categorical)
           CategoricalDataTypeId = Guid.Empty;
         // IsDataTypeCategorical has no setter and is derived from m_dataType, so bound views are
         // told by hand that it changed.
@@ -60,7 +60,7 @@ namespace Dravidor.Cooperative.Business
     public static readonly PropertyInfo<DataTypeEnum> DataTypeProperty = RP<DataTypeEnum>(p => p.DataType, StringsBiz.DataType);
 
 
-    public bool IsDataTypeCategorical { get { return m_dataType == DataTypeEnum.Empty; } }
+    public bool IsDataTypeCategorical { get { return m_dataType == DataTypeEnum.Categorical; } }
     public static readonly PropertyInfo<bool> IsDataTypeCategoricalProperty = RP<bool>(p => p.IsDataTypeCategorical);
 
     Guid m_categoricalDataTypeId = Guid.Empty;
@@ -73,7 +73,7 @@ namespace Dravidor.Cooperative.Business
           return;
         // A non-empty id is ignored unless DataType is Empty. Clearing to Guid.Empty is always
         // accepted, which is what the DataType setter relies on.
-        if (m_dataType != DataTypeEnum.Empty && value.IsNotEmpty())
+        if (m_dataType != DataTypeEnum.Categorical && value.IsNotEmpty())
           return;
         SetProperty(CategoricalDataTypeIdProperty, ref m_categoricalDataTypeId, value);
       }
@@ -85,7 +85,7 @@ namespace Dravidor.Cooperative.Business
       get
       {
         // Basic data types report no categorical name, even if a stale id is present.
-        if (m_dataType != DataTypeEnum.Empty)
+        if (m_dataType != DataTypeEnum.Categorical)
           return string.Empty;
         if (m_categoricalDataTypeId.IsEmpty())
           return string.Empty;
@@ -130,7 +130,7 @@ namespace Dravidor.Cooperative.Business
       protected override void Execute(IRuleContext context)
       {
         var target = (PropertyType) context.Target;
-        if (target.m_dataType != DataTypeEnum.Empty)
+        if (target.m_dataType != DataTypeEnum.Categorical)
           return;
         if (target.m_categoricalDataTypeId.IsEmpty())
           context.AddErrorResultRequiredRule(CategoricalDataTypeIdProperty);
