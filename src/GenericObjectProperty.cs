@@ -513,6 +513,7 @@ namespace Dravidor.Cooperative.Business
 			PropertyTypeDataType = genericClassProperty.PropertyTypeDataType;
 			CategoricalDataTypeId = genericClassProperty.CategoricalDataTypeId;
 			CategoricalDataTypeName = genericClassProperty.CategoricalDataTypeName;
+			CategoricalDataTypeIsFlags = genericClassProperty.CategoricalDataTypeIsFlags;
 			UnitTypeName = genericClassProperty.UnitTypeName;
 			MinIntegerValue = genericClassProperty.MinIntegerValue;
 			MaxIntegerValue = genericClassProperty.MaxIntegerValue;

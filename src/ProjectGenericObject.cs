@@ -52,7 +52,7 @@ namespace Dravidor.Cooperative.Business
 
 		public static void DeleteProjectGenericObject(Guid id)
 		{
-			DataPortal.Delete<ProjectGenericObject>(id);
+			GenericObject.DeleteGenericObject(id);
 		}
 
 		#endregion

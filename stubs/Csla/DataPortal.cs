@@ -33,10 +33,12 @@ namespace Csla
 
 		public static Task<T> CreateAsync<T>(params object[] criteria) => Run(() => Create<T>(criteria));
 
-		/// <summary>Makes an object and calls its DataPortal_Fetch; it is left old and clean.</summary>
+		/// <summary>Makes an object and calls its DataPortal_Fetch; it is old while fetching, and left old and clean.</summary>
 		public static T Fetch<T>(params object[] criteria)
 		{
 			var obj = New<T>();
+			// Old already while it loads, so what DataPortal_Fetch adds is not taken as new.
+			(obj as INode)?.SetOld();
 			Invoke(obj, "DataPortal_Fetch", Args(criteria), false);
 			(obj as INode)?.SetOld();
 			return obj;
