@@ -654,6 +654,9 @@ namespace Dravidor.Cooperative.Business
                 if (PathHelper.ScanForRelativePath(ownerFolder,
                     m_fileName, out relativeFilePath, false))
                 {
+                    // The owner-relative type is taken before the relative file name is set,
+                    // because the FolderType setter may rewrite FileName.
+                    FolderType = FolderTypeAPSJF.ProjectRelative;
                     FileName = relativeFilePath;
                     return true;
                 }

@@ -173,6 +173,9 @@ namespace Dravidor.Cooperative.Business
                 string folder;
                 if (PathHelper.ScanForRelativePath(ownerFolder, m_folder, out folder, false))
                 {
+                    // The owner-relative type is taken before the relative folder is set,
+                    // because the FolderType setter may rewrite Folder.
+                    FolderType = FolderTypeAPSJF.ProjectRelative;
                     Folder = folder;
                     return true;
                 }

@@ -205,12 +205,12 @@ namespace Dravidor.Cooperative.Business.Tests
 					FolderEditor.NewFolderEditor(Prop, false, FolderTypeAPSJF.ProjectRelative),
 					FileNameEditor.NewFileNameEditor("File", false, FolderTypeAPF.Absolute));
 
-				// Under the owner's folder: relative to it.
-				owner.Folder.SetFolderAndTryScanForRelativeFolder(Path.Combine(own, "Sub", "Deep"));
-				Assert.Equal((FolderTypeAPSJF.ProjectRelative, "Sub/Deep"), (owner.Folder.FolderType, owner.Folder.Folder));
 				// Elsewhere: absolute, as typed.
 				owner.Folder.SetFolderAndTryScanForRelativeFolder("/elsewhere/X");
 				Assert.Equal((FolderTypeAPSJF.Absolute, "/elsewhere/X"), (owner.Folder.FolderType, owner.Folder.Folder));
+				// Under the owner's folder: relative to it, whatever the type was.
+				owner.Folder.SetFolderAndTryScanForRelativeFolder(Path.Combine(own, "Sub", "Deep"));
+				Assert.Equal((FolderTypeAPSJF.ProjectRelative, "Sub/Deep", true), (owner.Folder.FolderType, owner.Folder.Folder, owner.Folder.IsValid));
 
 				// Choosing a site folder re-expresses an absolute folder under it; going back to absolute restores it.
 				owner.Folder.Folder = Path.Combine(docs, "A");
@@ -238,6 +238,8 @@ namespace Dravidor.Cooperative.Business.Tests
 				Assert.Equal(Path.Combine(docs, "f.txt"), owner.File.GetFilePath());
 				owner.File.SetFileNameAndTryScanForRelativeFolder("/elsewhere/f.txt");
 				Assert.Equal((FolderTypeAPSJF.Absolute, "/elsewhere/f.txt"), (owner.File.FolderType, owner.File.SiteFolderNameSLASHFileName));
+				owner.File.SetFileNameAndTryScanForRelativeFolder(Path.Combine(own, "d", "m.ifc"));
+				Assert.Equal((FolderTypeAPSJF.ProjectRelative, "d/m.ifc", Path.Combine(own, "d", "m.ifc")), (owner.File.FolderType, owner.File.FileName, owner.File.GetFilePath()));
 			}
 			finally { CurrentSiteConfiguration.SetCurrent(null); }
 

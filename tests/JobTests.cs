@@ -62,6 +62,8 @@ namespace Dravidor.Cooperative.Business.Tests
 			var project = ProjectTests.NewProject(root).Save();
 			var job = Job.NewJob(project.Id);
 			Assert.Equal(Path.Combine(root, "P1", "Jobs"), job.JobsFolderPath);
+			// The default lies under the jobs folder, so it is made relative even after absolute was chosen.
+			job.Folder.FolderType = FolderTypeAPSJF.Absolute;
 			job.Number = "J1";
 			Assert.Equal("J1 New job", job.Folder.Folder);
 			job.Name = "Deck";
