@@ -52,6 +52,7 @@ namespace Dravidor.Cooperative.Business
     public string CategoricalDataTypeName { get; private set; }
     public bool CategoricalDataTypeIsFlags { get; private set; }
     public string UnitTypeName { get; private set; }
+    public string UnitTypeSymbol { get; private set; }
 
     public string DataTypeOrCategoricalDataTypeName
     {
@@ -325,6 +326,7 @@ namespace Dravidor.Cooperative.Business
       CategoricalDataTypeName = data.CategoricalDataTypeName;
       CategoricalDataTypeIsFlags = data.CategoricalDataTypeIsFlags;
       UnitTypeName = data.UnitTypeName;
+      UnitTypeSymbol = data.UnitTypeSymbol;
     }
 
     private void Child_Insert(GenericClass genericClass)

@@ -682,6 +682,11 @@ namespace Dravidor.Cooperative.Business
         {
             GenericObject.DeleteGenericObject(GenericObject.Id);
         }
+
+        protected void Child_DeleteSelf()
+        {
+            GenericObject.DeleteGenericObject(GenericObject.Id);
+        }
         #endregion
 
         /// <summary>

@@ -75,6 +75,9 @@ namespace Dravidor.Cooperative.Business
             PropertyTypeDataType = property.PropertyTypeDataType;
 
             CategoricalDataTypeName = property.CategoricalDataTypeName;
+            // As in the bulk constructor, a categorical value shows the code's display text.
+            if (PropertyTypeDataType == DataTypeEnum.Categorical)
+                StringValue = property.GetValueString(string.Empty);
 
             UnitTypeName = property.UnitTypeName;
             UnitTypeSymbol = property.UnitTypeSymbol;

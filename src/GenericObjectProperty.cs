@@ -515,6 +515,7 @@ namespace Dravidor.Cooperative.Business
 			CategoricalDataTypeName = genericClassProperty.CategoricalDataTypeName;
 			CategoricalDataTypeIsFlags = genericClassProperty.CategoricalDataTypeIsFlags;
 			UnitTypeName = genericClassProperty.UnitTypeName;
+			UnitTypeSymbol = genericClassProperty.UnitTypeSymbol;
 			MinIntegerValue = genericClassProperty.MinIntegerValue;
 			MaxIntegerValue = genericClassProperty.MaxIntegerValue;
 			MinDecimalValue = genericClassProperty.MinDecimalValue;
@@ -834,9 +835,9 @@ namespace Dravidor.Cooperative.Business
 					var query = ctx.DbContext.GenericObjectProperties
 						.Where(s => s.GenericClassPropertyId == GenericClassPropertyId &&
 								s.StringValue != null && s.StringValue != string.Empty)
-						.OrderBy(s => s.StringValue)
 						.Select(s => s.StringValue)
-						.Distinct();
+						.Distinct()
+						.OrderBy(s => s);
 
 					Result = query.ToArray();
 				}

@@ -91,7 +91,7 @@ namespace Dravidor.Cooperative.Business.Tests
 			pumps.Add("Two", first: "a");
 			pumps.Add("Three", first: "b");
 
-			Assert.Equal(new[] { "a", "b" }, GenericObjectProperty.GetStringValues(pumps.Class.Properties[0].Id).OrderBy(v => v));
+			Assert.Equal(new[] { "a", "b" }, GenericObjectProperty.GetStringValues(pumps.Class.Properties[0].Id));
 			Assert.Empty(GenericObjectProperty.GetStringValues(pumps.Class.Properties[3].Id));
 		}
 
@@ -133,9 +133,11 @@ namespace Dravidor.Cooperative.Business.Tests
 			datas.OnGenericObjectSaved(spare);
 			Assert.Equal(new[] { "Room", "Main pump", "Spare" }, datas.Select(d => d.Name));
 			data = datas.GetGenericObjectData(pump.Id);
-			Assert.Equal("P-2", data.Properties[0].GetValueString());
+			Assert.Equal(new[] { "P-2", "Blue", "A, B" }, new[] { 0, 6, 7 }.Select(i => data.Properties[i].GetValueString()));
 			Assert.Equal("m", data.Properties[4].UnitTypeSymbol);
 			Assert.Equal("Spare", datas.GetGenericObjectData(spare.Id).Name);
+			// A new object made from the fetched class carries the unit symbol too.
+			Assert.Equal("m", datas.GetGenericObjectData(spare.Id).Properties[4].UnitTypeSymbol);
 		}
 	}
 }

@@ -327,6 +327,11 @@ namespace Dravidor.Cooperative.Business.Tests
 			fetched[1].Property03 = 9;
 			fetched.Save();
 			Assert.Equal(9L, ProjectGenericObject.GetProjectGenericObject(ids[1]).Property03);
+			// A removed object is deleted when the list is saved.
+			fetched = ProjectGenericObjects.GetProjectGenericObjects(pumps.Project.Id, ids);
+			fetched.Remove(fetched[0]);
+			fetched.Save();
+			Assert.Equal(new[] { ids[1] }, GenericObjectList.GetListByProject(pumps.Project.Id).Select(i => i.Id));
 			Assert.Empty(ProjectGenericObjects.GetProjectGenericObjects(pumps.Project.Id, null));
 		}
 	}
