@@ -180,8 +180,7 @@ namespace Dravidor.Cooperative.Business
     protected override void AddBusinessRules()
     {
       base.AddBusinessRules();
-      // The Code rule is typed for int while Code is a long.
-      BusinessRules.AddRule(new UniqueValueRule<int>(CodeProperty));
+      BusinessRules.AddRule(new UniqueValueRule<long>(CodeProperty));
       // Keeps the texts distinct, so the joined flag text in ToValue cannot show the same word
       // twice.
       BusinessRules.AddRule(new UniqueValueRule<string>(ValueProperty));

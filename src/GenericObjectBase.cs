@@ -468,7 +468,8 @@ namespace Dravidor.Cooperative.Business
         /// <summary>
         /// Write path for every numbered property. The incoming object is converted to the storage
         /// type chosen by the field's data type. Input that cannot be converted leaves the stored
-        /// value unchanged, and data types not listed here ignore the write.
+        /// value unchanged, and data types not listed here ignore the write. A null clears a text
+        /// field.
         /// </summary>
         private void SetValue(IPropertyInfo propertyInfo, object value)
         {
@@ -492,7 +493,7 @@ namespace Dravidor.Cooperative.Business
                 case DataTypeEnum.MultilineText:
                 case DataTypeEnum.Url:
                 case DataTypeEnum.ImageUrl:
-                    property.StringValue = value.ToString();
+                    property.StringValue = Convert.ToString(value);
                     break;
                 case DataTypeEnum.Bool:
                 case DataTypeEnum.BoolYesNo:
@@ -509,21 +510,21 @@ namespace Dravidor.Cooperative.Business
                 // the string form, so both 3 and "3" are accepted.
                 case DataTypeEnum.Integer:
                 case DataTypeEnum.Categorical:
-                    int intValue;
-                    if (Int32.TryParse(value.ToString(), out intValue))
+                    long intValue;
+                    if (Int64.TryParse(Convert.ToString(value), out intValue))
                         property.IntegerValue = intValue;
                     break;
                 // Decimal fields are held as double. For example, "2.5" parses to 2.5 under the
                 // current culture's number format.
                 case DataTypeEnum.Decimal:
                     Double dblValue;
-                    if (Double.TryParse(value.ToString(), out dblValue))
+                    if (Double.TryParse(Convert.ToString(value), out dblValue))
                         property.DecimalValue = dblValue;
                     break;
                 // A field that references another generic object stores that object's Guid.
                 case DataTypeEnum.Guid:
                     Guid guidValue;
-                    if (Guid.TryParse(value.ToString(), out guidValue))
+                    if (Guid.TryParse(Convert.ToString(value), out guidValue))
                         property.GuidValue = guidValue;
                     break;
             }

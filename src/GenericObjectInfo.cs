@@ -190,6 +190,7 @@ namespace Dravidor.Cooperative.Business
         public void OnObjectSaved(GenericObject genericObject)
         {
             CopyValues(genericObject);
+            InvalidateCachedProperties();
         }
 
         #region Data Access

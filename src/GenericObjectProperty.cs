@@ -429,11 +429,11 @@ namespace Dravidor.Cooperative.Business
 						return;
 
 					case DataTypeEnum.BoolYesNo:
-						BoolValue = value.Equals(StringsBiz.Yes, StringComparison.CurrentCultureIgnoreCase);
+						BoolValue = copyValue as bool? ?? value.Equals(StringsBiz.Yes, StringComparison.CurrentCultureIgnoreCase);
 						return;
 
 					case DataTypeEnum.BoolOnOff:
-						BoolValue = value.Equals(StringsBiz.On, StringComparison.CurrentCultureIgnoreCase);
+						BoolValue = copyValue as bool? ?? value.Equals(StringsBiz.On, StringComparison.CurrentCultureIgnoreCase);
 						return;
 
 					case DataTypeEnum.Integer:

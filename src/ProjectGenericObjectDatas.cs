@@ -119,7 +119,7 @@ namespace Dravidor.Cooperative.Business
 				this.ProjectId = criteria.ProjectId;
 				var db = dbContextManager.DbContext;
 
-				var cmd = db.Database.GetDbConnection().CreateCommand();
+				using var cmd = db.Database.GetDbConnection().CreateCommand();
 				cmd.CommandText = "dbo.ProjectGenericObjectsGet @projectId";
 				var projectIdParameter = cmd.CreateParameter();
 				projectIdParameter.ParameterName = "@projectId";
@@ -131,7 +131,7 @@ namespace Dravidor.Cooperative.Business
 					// The connection is opened by hand because the command runs outside EF's query
 					// pipeline; finally closes it even when reading throws.
 					db.Database.GetDbConnection().Open();
-					var reader = cmd.ExecuteReader();
+					using var reader = cmd.ExecuteReader();
 
 					var data = new DalEfProjectGenericObjectsData(db, reader);
 

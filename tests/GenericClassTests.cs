@@ -175,27 +175,29 @@ namespace Dravidor.Cooperative.Business.Tests
 			project.Folder.Folder = Path.Combine(root, "P1");
 			project = project.Save();
 			var types = SaveTypes(("Label", DataTypeEnum.Text), ("Count", DataTypeEnum.Integer),
-				("Note", DataTypeEnum.Text), ("Weight", DataTypeEnum.Decimal));
-			var from = NewClass("Pump", types, "Label", "Count").Save();
-			var to = NewClass("Valve", types, "Note", "Count", "Weight").Save();
+				("Note", DataTypeEnum.Text), ("Weight", DataTypeEnum.Decimal), ("Done", DataTypeEnum.Bool), ("Open", DataTypeEnum.BoolYesNo));
+			var from = NewClass("Pump", types, "Label", "Count", "Done").Save();
+			var to = NewClass("Valve", types, "Note", "Count", "Weight", "Open").Save();
 
 			var item = ProjectGenericObject.NewProjectGenericObject(project.Id, from, Guid.Empty);
 			item.Name = "P-101";
 			item.Property00 = "Main pump";
 			item.Property01 = 7;
+			item.Property02 = true;
 			item = ProjectGenericObject.GetProjectGenericObject(item.Save().Id);
 
 			var map = GenericClassMap.GetGenericClassMap(to);
 			map.MatchProperties(from);
 			map.Properties.GetGenericClassPropertyMap(Type(types, "Note").PropertyTypeId).MappedPropertyTypeId = Type(types, "Label").PropertyTypeId;
 			map.Properties.GetGenericClassPropertyMap(Type(types, "Weight").PropertyTypeId).MappedPropertyTypeId = Type(types, "Count").PropertyTypeId;
+			map.Properties.GetGenericClassPropertyMap(Type(types, "Open").PropertyTypeId).MappedPropertyTypeId = Type(types, "Done").PropertyTypeId;
 			item.GenericObject.SetGenericClass(to, map);
 			item.Save();
 
 			item = ProjectGenericObject.GetProjectGenericObject(item.Id);
 			Assert.Equal(to.Id, item.GenericObject.GenericClassId);
 			Assert.Equal("Valve", item.GenericObject.GenericClassName);
-			Assert.Equal(new object[] { "Main pump", 7L, 7.0, null }, new[] { item.Property00, item.Property01, item.Property02, item.Property03 });
+			Assert.Equal(new object[] { "Main pump", 7L, 7.0, true, null }, new[] { item.Property00, item.Property01, item.Property02, item.Property03, item.Property04 });
 		}
 	}
 }

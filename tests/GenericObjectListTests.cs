@@ -55,12 +55,15 @@ namespace Dravidor.Cooperative.Business.Tests
 			var pump = pumps.Add("Pump", room.Id);
 			list.OnGenericObjectSaved(pump.GenericObject);
 			Assert.Equal("Room\\Pump", list.GetGenericObjectInfo(pump.Id).Path);
+			Assert.Equal("Room", list.GetGenericObjectInfo(room.Id).Path);
 			room.Name = "Hall";
 			room = room.Save();
 			list.OnGenericObjectSaved(room.GenericObject);
 			Assert.Equal(2, list.Count);
 			Assert.True(list.ContainsName("Hall"));
 			Assert.False(list.ContainsName("Room"));
+			Assert.Equal("Hall", list.GetGenericObjectInfo(room.Id).Path);
+			Assert.Equal("Hall", list.GetGenericObjectInfo(room.Id).PathSort.ToString());
 		}
 
 		[Fact]

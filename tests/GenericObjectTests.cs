@@ -186,6 +186,11 @@ namespace Dravidor.Cooperative.Business.Tests
 			pump.Property04 = "abc";
 			pump.Property05 = "no guid";
 			pump.Property06 = "Blue";
+			// A null is ignored by number and reference fields and clears a text field.
+			pump.Property03 = pump.Property04 = pump.Property05 = pump.Property06 = null;
+			pump.Property00 = "P-1";
+			pump.Property00 = null;
+			Assert.Equal("", pump.Property00);
 			Assert.Equal(new DateTime(2021, 1, 2), pump.Property01);
 			Assert.Equal(true, pump.Property02);
 			Assert.Equal(3L, pump.Property03);
