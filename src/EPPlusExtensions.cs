@@ -75,8 +75,6 @@ namespace Dravidor.Cooperative.Business
                 string text = String.Empty;
                 int maxLen = 0;
                 ExcelRange maxLenCell = null;
-                // This stays at fromRowIndex, so the table-header padding is decided by the first
-                // scanned row, not by the row that holds the longest text.
                 int rowOfCellWithMaxLen = fromRowIndex; //Assign journal header at row 9
                 for (int r = fromRowIndex; r <= rowmax; r++)
                 {
@@ -96,6 +94,7 @@ namespace Dravidor.Cooperative.Business
                     text = cellValue;
                     maxLen = cellValue.Length;
                     maxLenCell = cell;
+                    rowOfCellWithMaxLen = r;
                 }
 
                 // ignore empty column
@@ -113,19 +112,27 @@ namespace Dravidor.Cooperative.Business
         private static Graphics Graphics
         {
             // Created on first use and cached for the process lifetime. The instance is static and
-            // shared with no locking.
+            // shared, so it is created and used only under s_measureLock.
             get
             {
-                if (s_graphics == null)
+                lock (s_measureLock)
                 {
-                    var bm = new Bitmap(IMAGE_WIDTH, IMAGE_HEIGHT);
-                    s_graphics = Graphics.FromImage(bm);
-                }
+                    if (s_graphics == null)
+                    {
+                        var bm = new Bitmap(IMAGE_WIDTH, IMAGE_HEIGHT);
+                        s_graphics = Graphics.FromImage(bm);
+                    }
 
-                return s_graphics;
+                    return s_graphics;
+                }
             }
         }
         private static Graphics s_graphics = null;
+        /// <summary>
+        /// Guards the shared Graphics and the font cache, which GDI+ and Dictionary do not make
+        /// safe for concurrent use.
+        /// </summary>
+        private static readonly object s_measureLock = new object();
 
         private static Font GetFont(string familyName, float emSize, bool isBold)
         {
@@ -150,18 +157,25 @@ namespace Dravidor.Cooperative.Business
         // gets the width of a text given an Excel font
         private static double GetTextWidth(string text, ExcelFont excelFont, int rotation)
         {
-            // get GDI+ font
-            Font font = GetFont(excelFont.Name, excelFont.Size, excelFont.Bold);
+            RectangleF size;
+            lock (s_measureLock)
+            {
+                // get GDI+ font
+                Font font = GetFont(excelFont.Name, excelFont.Size, excelFont.Bold);
 
-            // get GDI+ graphics
-            Graphics g = Graphics;
-            RectangleF bounds = new RectangleF(0, 0, IMAGE_WIDTH, IMAGE_HEIGHT);
-            CharacterRange[] cr = { new CharacterRange(0, text.Length) };
-            StringFormat format = new StringFormat();
-            format.SetMeasurableCharacterRanges(cr);
+                // get GDI+ graphics
+                Graphics g = Graphics;
+                RectangleF bounds = new RectangleF(0, 0, IMAGE_WIDTH, IMAGE_HEIGHT);
+                CharacterRange[] cr = { new CharacterRange(0, text.Length) };
+                using (StringFormat format = new StringFormat())
+                {
+                    format.SetMeasurableCharacterRanges(cr);
 
-            var regions = g.MeasureCharacterRanges(text, font, bounds, format);
-            RectangleF size = regions[0].GetBounds(g);
+                    var regions = g.MeasureCharacterRanges(text, font, bounds, format);
+                    size = regions[0].GetBounds(g);
+                    foreach (Region region in regions) region.Dispose();
+                }
+            }
 
             // Rotation is Excel's TextRotation, 0 to 180. Values 91 to 180 mean downward angles,
             // and 255 (vertical stacked text) falls through to the unrotated width.
@@ -188,18 +202,25 @@ namespace Dravidor.Cooperative.Business
         // gets the height of a text given an Excel font
         private static double GetTextHeight(string text, ExcelFont excelFont, int rotation)
         {
-            // get GDI+ font
-            Font font = GetFont(excelFont.Name, excelFont.Size, excelFont.Bold);
+            RectangleF size;
+            lock (s_measureLock)
+            {
+                // get GDI+ font
+                Font font = GetFont(excelFont.Name, excelFont.Size, excelFont.Bold);
 
-            // get GDI+ graphics
-            Graphics g = Graphics;
-            RectangleF bounds = new RectangleF(0, 0, IMAGE_WIDTH, IMAGE_HEIGHT);
-            CharacterRange[] cr = { new CharacterRange(0, text.Length) };
-            StringFormat format = new StringFormat();
-            format.SetMeasurableCharacterRanges(cr);
+                // get GDI+ graphics
+                Graphics g = Graphics;
+                RectangleF bounds = new RectangleF(0, 0, IMAGE_WIDTH, IMAGE_HEIGHT);
+                CharacterRange[] cr = { new CharacterRange(0, text.Length) };
+                using (StringFormat format = new StringFormat())
+                {
+                    format.SetMeasurableCharacterRanges(cr);
 
-            var regions = g.MeasureCharacterRanges(text, font, bounds, format);
-            RectangleF size = regions[0].GetBounds(g);
+                    var regions = g.MeasureCharacterRanges(text, font, bounds, format);
+                    size = regions[0].GetBounds(g);
+                    foreach (Region region in regions) region.Dispose();
+                }
+            }
 
             if (rotation > 0 && rotation <= 180)
             {

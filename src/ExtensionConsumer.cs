@@ -32,7 +32,7 @@ namespace Dravidor.Cooperative.Business
 				{
 					// When the default registry view has no extensions key, the 64-bit view of
 					// HKLM is tried as well.
-					var _64bitRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+					using var _64bitRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
 					if (_64bitRegistryKey != null)
 						registryKey = _64bitRegistryKey.OpenSubKey(EXTENSIONS);
 				}
@@ -42,22 +42,25 @@ namespace Dravidor.Cooperative.Business
 
 				List<string> paths = new List<string>();
 
-				foreach (string className in registryKey.GetSubKeyNames())
+				using (registryKey)
 				{
-					RegistryKey extensionKey = registryKey.OpenSubKey(className);
-					if (extensionKey == null) continue;
-
-					RegistryKey assembliesKey = extensionKey.OpenSubKey(ASSEMBLIES);
-					if (assembliesKey == null) continue;
-
-					foreach (string assemblyName in assembliesKey.GetSubKeyNames())
+					foreach (string className in registryKey.GetSubKeyNames())
 					{
-						RegistryKey assemblyKey = assembliesKey.OpenSubKey(assemblyName);
-						object installPath = assemblyKey.GetValue(INSTALL_PATH);
-						// Assemblies without an InstallPath value are skipped.
-						if (installPath == null) continue;
-						String path = PathHelper.ReplacePercentNetPercent(installPath.ToString());
-						paths.Add(path);
+						using RegistryKey extensionKey = registryKey.OpenSubKey(className);
+						if (extensionKey == null) continue;
+
+						using RegistryKey assembliesKey = extensionKey.OpenSubKey(ASSEMBLIES);
+						if (assembliesKey == null) continue;
+
+						foreach (string assemblyName in assembliesKey.GetSubKeyNames())
+						{
+							using RegistryKey assemblyKey = assembliesKey.OpenSubKey(assemblyName);
+							object installPath = assemblyKey.GetValue(INSTALL_PATH);
+							// Assemblies without an InstallPath value are skipped.
+							if (installPath == null) continue;
+							String path = PathHelper.ReplacePercentNetPercent(installPath.ToString());
+							paths.Add(path);
+						}
 					}
 				}
 				s_registeredExtensionInstallPaths = paths.ToArray();
@@ -112,6 +115,7 @@ namespace Dravidor.Cooperative.Business
 		}
 
 		private static List<String> s_recurs = new List<string>();
+		private static readonly object s_recursLock = new object();
 
 		static ExtensionConsumer()
 		{
@@ -120,42 +124,47 @@ namespace Dravidor.Cooperative.Business
 
 		private static Assembly AssemblyResolveEventHandler(object sender, ResolveEventArgs args)
 		{
-			String assemblyName = args.Name;
-			// A name that is already being resolved returns null, so a LoadFrom that triggers
-			// another resolve of the same assembly cannot recurse.
-			if (s_recurs.Contains(assemblyName)) return null;
-			// Resolution only works once the install paths are cached, which happens on the first
-			// call to GetRegisteredExtensionInstallPaths.
-			if (s_registeredExtensionInstallPaths == null) return null;
-
-			try
+			// Resolves run one at a time, so s_recurs only holds names this thread is already
+			// resolving further up its stack.
+			lock (s_recursLock)
 			{
-				s_recurs.Add(assemblyName);
+				String assemblyName = args.Name;
+				// A name that is already being resolved returns null, so a LoadFrom that triggers
+				// another resolve of the same assembly cannot recurse.
+				if (s_recurs.Contains(assemblyName)) return null;
+				// Resolution only works once the install paths are cached, which happens on the first
+				// call to GetRegisteredExtensionInstallPaths.
+				if (s_registeredExtensionInstallPaths == null) return null;
 
-				String[] splitted = args.Name.Split(',');
-				// Only the simple name before the first comma is used, so version and public key
-				// token are ignored.
-				String simpleName = splitted[0];
-				String simpleNameDll = simpleName + ".dll";
-
-				foreach (String extensionInstallPath in s_registeredExtensionInstallPaths)
+				try
 				{
-					// The dependency is searched for in the folder of each registered extension
-					// assembly, in registry order, and the first file found wins.
-					String directoryName = Path.GetDirectoryName(extensionInstallPath);
-					String path = Path.Combine(directoryName, simpleNameDll);
-					if (File.Exists(path)) return Assembly.LoadFrom(path);
-				}
-			}
-			catch (Exception)
-			{
-			}
-			finally
-			{
-				s_recurs.Remove(args.Name);
-			}
+					s_recurs.Add(assemblyName);
 
-			return null;
+					String[] splitted = args.Name.Split(',');
+					// Only the simple name before the first comma is used, so version and public key
+					// token are ignored.
+					String simpleName = splitted[0];
+					String simpleNameDll = simpleName + ".dll";
+
+					foreach (String extensionInstallPath in s_registeredExtensionInstallPaths)
+					{
+						// The dependency is searched for in the folder of each registered extension
+						// assembly, in registry order, and the first file found wins.
+						String directoryName = Path.GetDirectoryName(extensionInstallPath);
+						String path = Path.Combine(directoryName, simpleNameDll);
+						if (File.Exists(path)) return Assembly.LoadFrom(path);
+					}
+				}
+				catch (Exception)
+				{
+				}
+				finally
+				{
+					s_recurs.Remove(args.Name);
+				}
+
+				return null;
+			}
 		}
 	}
 }

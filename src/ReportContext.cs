@@ -58,6 +58,8 @@ namespace Dravidor.Cooperative.Business
                 ReportContext context = new ReportContext(this.BusinessObject);
                 context.ProjectId = ProjectId;
                 context.Name = Name;
+                context.Option = Option;
+                context.Area = Area;
                 context.m_items = new object[] { item };
                 context.SelectableItems = null;
                 contexts.Add(context);

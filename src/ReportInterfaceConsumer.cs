@@ -113,7 +113,7 @@ namespace Dravidor.Cooperative.Business
             ReportLinks links = new ReportLinks();
 
             var types = this.ReportTemplateTypes;
-            foreach (var reporter in Instance.Reporters)
+            foreach (var reporter in this.Reporters)
             {
                 foreach (var templateType in types)
                 {

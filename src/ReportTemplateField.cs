@@ -34,7 +34,13 @@ namespace Dravidor.Cooperative.Business
         public int Field
         {
             get => GetProperty(FieldProperty, m_field);
-            set => SetProperty(FieldProperty, ref m_field, value);
+            set
+            {
+                SetProperty(FieldProperty, ref m_field, value);
+                // Name and DefaultHeader belong to the field, so they are looked up again.
+                m_name = null;
+                m_defaultHeader = null;
+            }
         }
 
         private string m_name = null;

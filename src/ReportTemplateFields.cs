@@ -86,7 +86,8 @@ namespace Dravidor.Cooperative.Business
 
         /// <summary>
         /// Merges by field number: missing fields are added, existing ones take the source's
-        /// visibility; every copied field takes the source's SortOrder.
+        /// visibility; every copied field takes the source's SortOrder, and fields the source
+        /// lacks follow after them.
         /// </summary>
         internal void CopyFrom(ReportTemplateFields fields)
         {
@@ -99,6 +100,9 @@ namespace Dravidor.Cooperative.Business
                     thisField.IsVisible = field.IsVisible;
                 thisField.SortOrder = field.SortOrder;
             }
+            int sortOrder = fields.NextSortOrder;
+            foreach (ReportTemplateField thisField in this)
+                if (!fields.HasField(thisField.Field)) thisField.SortOrder = sortOrder++;
         }
 
         // Factory methods (used to create new objects)

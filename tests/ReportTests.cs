@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Csla.Core;
 using Dravidor.Business;
 using Dravidor.Business.Csla;
@@ -154,6 +155,13 @@ namespace Dravidor.Cooperative.Business.Tests
 			title.Header = "Drawing title";
 			template = template.Save();
 			Assert.False(ReportTemplate.GetReportTemplate(template.Id, TestReportTemplateTypes.DrawingRegister()).Fields.GetField(2).IsCustomHeader);
+
+			// Copying from fields that lack field 1 puts field 1 after the copied ones.
+			var target = ReportTemplate.NewReportTemplate(TestReportTemplateTypes.DrawingRegister()).Fields;
+			var source = ReportTemplate.NewReportTemplate(new ReportTemplateType(TestReportTemplateTypes.DrawingRegisterKey, "Register",
+				new ReportTemplateFieldTypes { new ReportTemplateFieldType(3, "Revision"), new ReportTemplateFieldType(2, "Title") }, new ReportTemplateOptionTypes())).Fields;
+			typeof(ReportTemplateFields).GetMethod("CopyFrom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { source });
+			Assert.Equal(new[] { 3, 2, 1 }, target.GetSortedVisibleFields().Select(f => f.Field));
 		}
 
 		[Fact]
@@ -180,9 +188,11 @@ namespace Dravidor.Cooperative.Business.Tests
 				picks[1].Selected = false;
 				Assert.Equal(new object[] { picks[0], picks[2] }, context.Items);
 
+				context.Option = "Issued";
+				context.Area = "North";
 				var split = context.Split();
 				Assert.Equal(new object[] { picks[0], picks[2] }, split.Select(c => c.Items.Single()));
-				Assert.All(split, c => Assert.Equal((projectId, "Drawings", (ISelectables)null), (c.ProjectId, c.Name, c.SelectableItems)));
+				Assert.All(split, c => Assert.Equal((projectId, "Drawings", (ISelectables)null, (object)"Issued", "North"), (c.ProjectId, c.Name, c.SelectableItems, c.Option, c.Area)));
 
 				Assert.IsType<ListReporter>(consumer.GetReporter(TestReportTemplateTypes.DrawingRegisterKey, context));
 				Assert.Null(consumer.GetReporter(TestReportTemplateTypes.JobListKey, context));
