@@ -13,7 +13,8 @@ namespace Dravidor.Cooperative.Business
 		public Error(Exception ex, string text, params object[] formatParams)
 			: this(String.Empty, null, text, formatParams)
 		{
-			Exceptions.Add(ex);
+			if (ex != null)
+				Exceptions.Add(ex);
 		}
 
 		public Error(string title, Exception ex, string text, params object[] formatParams)

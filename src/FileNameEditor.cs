@@ -677,11 +677,15 @@ namespace Dravidor.Cooperative.Business
 
             // FolderTypeAPF's GetPath is used only when owner-relative is allowed, since only that
             // form takes an owner folder.
+            string filePath;
             if (IsAllowedOwnerRelative)
-                return ((FolderTypeAPF)m_folderType).GetPath(m_fileName, OwnerFolder, m_siteFolderName);
+                filePath = ((FolderTypeAPF)m_folderType).GetPath(m_fileName, OwnerFolder, m_siteFolderName);
             else
-                return ((FolderTypeAF)m_folderType).GetPath(m_fileName, m_siteFolderName);
+                filePath = ((FolderTypeAF)m_folderType).GetPath(m_fileName, m_siteFolderName);
 
+            // Like the rooted branch, this gives the folder holding the file; with no file name the
+            // resolved base folder itself is returned.
+            return m_fileName.Trim() == string.Empty ? filePath : Path.GetDirectoryName(filePath);
         }
 
         private string m_fileName = string.Empty;

@@ -71,6 +71,16 @@ namespace Dravidor.Cooperative.Business
 				case FolderTypeAPSJF.JobRelative:
 					baseFolder = jobFolder;
 					break;
+				// A drive-relative path is joined to the drive (root) of its folder.
+				case FolderTypeAPSJF.ProjectDriveRelative:
+					baseFolder = GetDrive(projectFolder);
+					break;
+				case FolderTypeAPSJF.ServerDriveRelative:
+					baseFolder = GetDrive(serverFolder);
+					break;
+				case FolderTypeAPSJF.JobDriveRelative:
+					baseFolder = GetDrive(jobFolder);
+					break;
 				case FolderTypeAPSJF.SiteFolderRelative:
 					string siteName = CurrentSiteConfiguration.Instance.Name;
 					// With no current site, or no folder configured for that site, the path comes
@@ -98,6 +108,11 @@ namespace Dravidor.Cooperative.Business
 			// GetFullPath collapses "..": base "C:\P" with "a\..\b" gives "C:\P\b".
 			result = Path.GetFullPath(result);
 			return result;
+		}
+
+		private static string GetDrive(string folder)
+		{
+			return string.IsNullOrEmpty(folder) ? null : Path.GetPathRoot(folder);
 		}
 
 		public static Dravidor.Business.DisplayValueItems GetList(this FolderTypeAPSJF value)
@@ -146,9 +161,10 @@ namespace Dravidor.Cooperative.Business
 			if (string.IsNullOrEmpty(folderToLookFor))
 				return false;
 
-			// This is a plain prefix test, so base "C:\Proj" also matches "C:\Project2\x" and
-			// gives "ect2\x".
-			if (path.StartsWith(folderToLookFor, s_stringComparison))
+			// The base must end at a separator of the path, so base "C:\Proj" does not match
+			// "C:\Project2\x".
+			if (path.StartsWith(folderToLookFor, s_stringComparison) && (path.Length == folderToLookFor.Length
+				|| path[folderToLookFor.Length] == Path.DirectorySeparatorChar || folderToLookFor[folderToLookFor.Length - 1] == Path.DirectorySeparatorChar))
 			{
 				newFolderType = folderTypeToLookFor;
 				newRelativePath = path.Substring(folderToLookFor.Length);

@@ -38,6 +38,8 @@ namespace Dravidor.Cooperative.Business
 		private class CommandGetNewId : Dravidor.Business.Csla.CslaCommandBase<CommandGetNewId>
 		{
 			private static Dictionary<String, Guid> s_cache;
+			private static String s_cacheConnectionString;
+			private static readonly object s_cacheLock = new object();
 
 			#region Factory Meth.I
 
@@ -86,33 +88,39 @@ namespace Dravidor.Cooperative.Business
 
 			protected override void DataPortal_Execute()
 			{
-				if (s_cache == null)
+				// The command's connection string, or the default one when none was passed.
+				String connectionString = ConnectionString ?? ConnectionStringHelper.ConnectionString;
+				lock (s_cacheLock)
 				{
-					// The cache is a static that is filled once per process, so mappings added
-					// later are not seen until restart.
-					s_cache = new Dictionary<string, Guid>();
-
-					// The cache is always loaded from the default connection string; the command's
-					// ConnectionString is not used here.
-					using (var dbContextManager = DbContextManager<EfDbContext>.GetManager(ConnectionStringHelper.ConnectionString))
+					if (s_cache == null || s_cacheConnectionString != connectionString)
 					{
-						foreach (var dalEfIdentityMap in dbContextManager.DbContext.IdentityMaps)
+						// The cache is a static filled once for the database last asked for, so
+						// mappings added later to it are not seen until restart.
+						var cache = new Dictionary<string, Guid>();
+
+						using (var dbContextManager = DbContextManager<EfDbContext>.GetManager(connectionString))
 						{
-							// Add throws on a duplicate key, so two rows with the same Type and
-							// OldId make the cache load fail.
-							String key = GetKey(dalEfIdentityMap.Type, dalEfIdentityMap.OldId);
-							s_cache.Add(key, dalEfIdentityMap.NewId);
+							foreach (var dalEfIdentityMap in dbContextManager.DbContext.IdentityMaps)
+							{
+								// Add throws on a duplicate key, so two rows with the same Type and
+								// OldId make the cache load fail; the cache is only kept once it
+								// loaded whole.
+								String key = GetKey(dalEfIdentityMap.Type, dalEfIdentityMap.OldId);
+								cache.Add(key, dalEfIdentityMap.NewId);
+							}
 						}
+						s_cache = cache;
+						s_cacheConnectionString = connectionString;
 					}
+
+
+					Guid newId;
+					String key2 = GetKey(IdType, OldId);
+					// An unmapped pair is not an error: TryGetValue leaves newId as Guid.Empty and
+					// that is returned.
+					s_cache.TryGetValue(key2, out newId);
+					Result = newId;
 				}
-
-
-				Guid newId;
-				String key2 = GetKey(IdType, OldId);
-				// An unmapped pair is not an error: TryGetValue leaves newId as Guid.Empty and
-				// that is returned.
-				s_cache.TryGetValue(key2, out newId);
-				Result = newId;
 			}
 
 			private static String GetKey(int idType, int oldId)

@@ -213,8 +213,8 @@ namespace Dravidor.Cooperative.Business
               })
             .FirstOrDefault();
 
-          // FirstOrDefault gives null for an unknown id, so this line throws a
-          // NullReferenceException instead of returning an empty path.
+          // An unknown id leaves Result null.
+          if (dbJob == null) return;
           var dbProjectFolder = new FolderAF(dbJob.ProjectFolderType, dbJob.ProjectFolder);
           // The job folder is resolved against the project's jobs folder, as JobBase.FolderPath does.
           Result = dbJob.JobFolderType.GetPath(dbJob.JobFolder, System.IO.Path.Combine(dbProjectFolder.FolderPath, dbJob.JobsFolder));

@@ -176,6 +176,8 @@ namespace Dravidor.Cooperative.Business
                     FolderType = FolderTypeAPJ.Absolute;
                 }
                 SetProperty(FileNameProperty, ref m_fileName, value);
+                // Name is read again from the new file name.
+                m_name = null;
                 // This recurses into the setter through TryScanForRelativePath. The flag stops the
                 // folder type from being reset, and because the rewritten name no longer counts as
                 // absolute, the scan does not run again.
@@ -230,8 +232,8 @@ namespace Dravidor.Cooperative.Business
         {
             get
             {
-                // Cached on first read and never cleared, so a later FileName change does not
-                // refresh Name or ToString.
+                // Cached on first read; FileName and fetch clear it, so Name and ToString follow
+                // the file name.
                 if (m_name == null) m_name = Path.GetFileNameWithoutExtension(m_fileName);
                 return m_name;
             }
@@ -322,6 +324,7 @@ namespace Dravidor.Cooperative.Business
             m_category = data.Category;
             m_folderType = (FolderTypeAPJ) data.FolderType;
             m_fileName = data.FileName;
+            m_name = null;
             m_tags = data.Tags;
             m_notes = data.Notes;
             m_lastChanged = data.LastChanged;

@@ -140,6 +140,8 @@ namespace Dravidor.Cooperative.Business.Tests
 			// A rooted value stays as it is; a missing base leaves the value unresolved.
 			Assert.Equal("/x/y", FolderTypeAPSJF.JobRelative.GetPath("/x/y", p, s, j, null));
 			Assert.Equal("a", FolderTypeAPSJF.JobRelative.GetPath("a", p, s, null, null));
+			// A drive-relative value is joined to the drive of its folder.
+			Assert.Equal("/Q/a", FolderTypeAPSJF.ProjectDriveRelative.GetPath("Q/a", p, s, j, null));
 
 			// The narrower families hand their bases on in the right places.
 			Assert.Equal("/r/S/a", FolderTypeAPS.ServerRelative.GetPath("a", p, s));
@@ -153,7 +155,7 @@ namespace Dravidor.Cooperative.Business.Tests
 				FolderEditor.GetFolderEditor(Prop, false, FolderTypeAPF.ProjectRelative, "Sub"),
 				FileNameEditor.GetFileNameEditor("File", false, FolderTypeAPF.ProjectRelative, "d/m.ifc"));
 			Assert.Equal("/r/Owner/Sub", owner.Folder.GetFolderPathAPF());
-			Assert.Equal("/r/Owner/d/m.ifc", owner.File.GetFilePath());
+			Assert.Equal(("/r/Owner/d", "/r/Owner/d/m.ifc"), (owner.File.GetFolderPath(), owner.File.GetFilePath()));
 			owner.File.FileName = "/abs/d/m.ifc";
 			Assert.Equal(("/abs/d", "/abs/d/m.ifc"), (owner.File.GetFolderPath(), owner.File.GetFilePath()));
 		}
@@ -252,6 +254,8 @@ namespace Dravidor.Cooperative.Business.Tests
 			Assert.Equal((FolderTypeAPSJF.ServerRelative, "a"), (type, rel));
 			Assert.True(FolderTypeAPSJFExtensions.ScanForRelativePath("/r/Q/a", "/r", "/r/P", null, null, null, null, out type, out rel));
 			Assert.Equal((FolderTypeAPSJF.ProjectDriveRelative, "Q/a"), (type, rel));
+			// A sibling folder whose name starts with the base's is not under it.
+			Assert.False(FolderTypeAPSJFExtensions.ScanForRelativePath("/r/Pro/a", null, "/r/P", null, null, null, null, out type, out rel));
 			Assert.False(FolderTypeAPSJFExtensions.ScanForRelativePath("/t/a", null, "/r/P", null, "/s", null, "/r/P/J", out type, out rel));
 			Assert.Equal((FolderTypeAPSJF.Absolute, "/t/a"), (type, rel));
 

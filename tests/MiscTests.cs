@@ -12,7 +12,7 @@ namespace Dravidor.Cooperative.Business.Tests
 		[Fact]
 		public void IdentityMapGivesTheNewIdOfAnOldOne()
 		{
-			TestDb.Fresh();
+			string root = TestDb.Fresh();
 			Guid job = Guid.NewGuid(), drawing = Guid.NewGuid();
 			using (var db = new EfDbContext(ConnectionStringHelper.ConnectionString))
 			{
@@ -25,6 +25,15 @@ namespace Dravidor.Cooperative.Business.Tests
 			Assert.Equal(drawing, IdentityMap.GetNewId((int)IdentityMapType.Drawing, 42));
 			Assert.Equal(Guid.Empty, IdentityMap.GetNewId(IdentityMapType.Model, 42));
 			Assert.Equal(Guid.Empty, IdentityMap.GetNewId(IdentityMapType.Job, 4));
+
+			// A database passed by its connection string is read itself; a load that failed keeps nothing.
+			string other = "Data Source=" + Path.Combine(root, "other.db");
+			Assert.ThrowsAny<Exception>(() => IdentityMap.GetNewId(IdentityMapType.Job, 42, other));
+			EfDbContext.CreateDatabase(other);
+			using (var db = new EfDbContext(other))
+				db.IdentityMaps.Add(new DalEf.IdentityMap { Type = (int)IdentityMapType.Job, OldId = 42, NewId = drawing }).Context.SaveChanges();
+			Assert.Equal(drawing, IdentityMap.GetNewId(IdentityMapType.Job, 42, other));
+			Assert.Equal(job, IdentityMap.GetNewId(IdentityMapType.Job, 42));
 		}
 
 		[Fact]
