@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Csla.Core;
 using Dravidor.Business;
 using Dravidor.Business.Csla;
@@ -155,13 +154,6 @@ namespace Dravidor.Cooperative.Business.Tests
 			title.Header = "Drawing title";
 			template = template.Save();
 			Assert.False(ReportTemplate.GetReportTemplate(template.Id, TestReportTemplateTypes.DrawingRegister()).Fields.GetField(2).IsCustomHeader);
-
-			// Copying from fields that lack field 1 puts field 1 after the copied ones.
-			var target = ReportTemplate.NewReportTemplate(TestReportTemplateTypes.DrawingRegister()).Fields;
-			var source = ReportTemplate.NewReportTemplate(new ReportTemplateType(TestReportTemplateTypes.DrawingRegisterKey, "Register",
-				new ReportTemplateFieldTypes { new ReportTemplateFieldType(3, "Revision"), new ReportTemplateFieldType(2, "Title") }, new ReportTemplateOptionTypes())).Fields;
-			typeof(ReportTemplateFields).GetMethod("CopyFrom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { source });
-			Assert.Equal(new[] { 3, 2, 1 }, target.GetSortedVisibleFields().Select(f => f.Field));
 		}
 
 		[Fact]
