@@ -237,27 +237,27 @@ namespace Dravidor.Cooperative.Business
                 var data = ctx.DbContext;
                 // Single throws if no row has this Id, so a deleted or unknown template fails the
                 // fetch rather than returning an empty object.
-                EfReportTemplate data2 = data.ReportTemplates.Single(r => r.Id == criteria.Id);
+                EfReportTemplate template = data.ReportTemplates.Single(r => r.Id == criteria.Id);
                 using (BypassPropertyChecks)
                 {
-                    Id = data2.Id;
-                    Name = data2.Name;
-                    Title = data2.Title;
-                    Areas = data2.Areas;
-                    PaperSize = (PaperSizeEnum)data2.PaperSize;
-                    PageOrientation = (PageOrientationEnum)data2.PageOrientation;
-                    LastChanged = data2.LastChanged;
+                    Id = template.Id;
+                    Name = template.Name;
+                    Title = template.Title;
+                    Areas = template.Areas;
+                    PaperSize = (PaperSizeEnum)template.PaperSize;
+                    PageOrientation = (PageOrientationEnum)template.PageOrientation;
+                    LastChanged = template.LastChanged;
                 }
 
                 // Fields load in their saved SortOrder; the child list then drops fields no longer
                 // known to the type and renumbers.
-                EfReportTemplateField[] fieldData = data2.ReportTemplateFields.OrderBy(f => f.SortOrder).ToArray();
+                EfReportTemplateField[] fieldData = template.ReportTemplateFields.OrderBy(f => f.SortOrder).ToArray();
                 LoadProperty(FieldsProperty, ReportTemplateFields.GetReportTemplateFields(fieldData, ReportTemplateType));
                 // Appends any field types missing from the saved rows, hidden because the template
                 // is no longer new.
                 AddFields();
 
-                EfReportTemplateOption[] optionData = data2.ReportTemplateOptions.OrderBy(o => o.Option).ToArray();
+                EfReportTemplateOption[] optionData = template.ReportTemplateOptions.OrderBy(o => o.Option).ToArray();
                 LoadProperty(OptionsProperty, ReportTemplateOptions.GetReportTemplateOptions(optionData, ReportTemplateType));
                 AddOptions();
             }
