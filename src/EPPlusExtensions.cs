@@ -244,9 +244,6 @@ namespace Dravidor.Cooperative.Business
             // get font
             ExcelFont font = style.Font;
 
-            // get GDI+ graphics
-            Graphics g = Graphics;
-
             // get the width of the text
             double textWidth = GetTextWidth(text, font, style.TextRotation);
             // Table header cells get 17 px more, which leaves room for the filter drop-down
@@ -267,9 +264,6 @@ namespace Dravidor.Cooperative.Business
         {
             // get font
             ExcelFont font = style.Font;
-
-            // get GDI+ graphics
-            Graphics g = Graphics;
 
             // get the height of the text
             double textHeight = GetTextHeight("Ajgy", font, style.TextRotation);
@@ -333,8 +327,7 @@ namespace Dravidor.Cooperative.Business
             // Pixels to characters, rounded down to a 1/256 step. For 100 px and MaxFontWidth 7:
             // (100+9)/7 = 15.571, which gives 3986/256 ≈ 15.570. The 9 px allow for cell padding
             // and gridline.
-            double width = Math.Truncate((pixels + 9) / maxFontWidth * 256) / 256;
-            return Convert.ToDouble(width);
+            return Math.Truncate((pixels + 9) / maxFontWidth * 256) / 256;
         }
 
         // converts excel row height in to pixels for html display

@@ -105,7 +105,7 @@ namespace Dravidor.Cooperative.Business
 			{
 				m_container.ComposeParts(this);
 			}
-			catch (System.Reflection.ReflectionTypeLoadException ex)
+			catch (ReflectionTypeLoadException ex)
 			{
 				// Every loader exception is dumped before the exception is rethrown, so the cause
 				// of a failed type load gets recorded.

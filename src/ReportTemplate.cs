@@ -323,7 +323,7 @@ namespace Dravidor.Cooperative.Business
             using (BypassPropertyChecks)
             {
                 data.Id = Id;
-                data.Type = (int)ReportTemplateType.Key;
+                data.Type = ReportTemplateType.Key;
                 data.Name = Name;
                 data.Title = Title;
                 data.Areas = Areas;
