@@ -535,7 +535,7 @@ namespace Dravidor.Cooperative.Business
             #region Title row heights are 100px
             // The first row is made 100 px tall so the title box sits above the data. That is 75
             // points.
-            worksheet.Row(1).Height = EPPlusExtensions.GetRowHeight(100);
+            worksheet.Row(ROW_INDEX_TITLE).Height = EPPlusExtensions.GetRowHeight(100);
             #endregion
 
             #region header
