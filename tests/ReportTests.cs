@@ -8,7 +8,6 @@ using Dravidor.Business.Csla;
 using Dravidor.Cooperative.DalEf;
 using Microsoft.Win32;
 using Xunit;
-using ReportTemplate = Dravidor.Cooperative.Business.ReportTemplate;
 
 namespace Dravidor.Cooperative.Business.Tests
 {
