@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using Csla;
 using Csla.Rules;
-using Sof = Dravidor.Cooperative.Business;
 using Ef = Dravidor.Cooperative.DalEf;
 using Dravidor.Data.Ef;
 using Dravidor.Business;
@@ -16,9 +15,9 @@ using Csla.Core;
 namespace Dravidor.Cooperative.Business
 {
 	[Serializable]
-	public abstract class ProjectBase<T> : IdLastChangedBusinessBase<T>, Sof.IHasProjectId, IProjectInfo, IOwnerFolder where T : ProjectBase<T>
+	public abstract class ProjectBase<T> : IdLastChangedBusinessBase<T>, IHasProjectId, IProjectInfo, IOwnerFolder where T : ProjectBase<T>
 	{
-		Guid Sof.IHasProjectId.ProjectId => m_id;
+		Guid IHasProjectId.ProjectId => m_id;
 
 		public static readonly PropertyInfo<string> NumberProperty = RP<string>(p => p.Number, StringsBiz.Number);
 		[Required]
@@ -79,7 +78,7 @@ namespace Dravidor.Cooperative.Business
 		public static readonly PropertyInfo<string> NumberAndNameProperty = RP<string>(p => p.NumberAndName, StringsScb.Project);
 		public string NumberAndName
 		{
-			get { return Sof.ProjectBase.GetNumberAndName(IsNew, m_number, m_name, m_internalName); }
+			get { return ProjectBase.GetNumberAndName(IsNew, m_number, m_name, m_internalName); }
 		}
 
 		public static readonly PropertyInfo<string> JobsFolderProperty = RP<string>(p => p.JobsFolder, StringsScb.JobsFolder);
@@ -99,11 +98,11 @@ namespace Dravidor.Cooperative.Business
 		{
 			// Passing false leaves InternalName out of the text that GetNumberAndName builds.
 			string internalName = allowInternalName ? m_internalName : string.Empty;
-			string numberAndName = Sof.ProjectBase.GetNumberAndName(IsNew, m_number, m_name, internalName);
+			string numberAndName = ProjectBase.GetNumberAndName(IsNew, m_number, m_name, internalName);
 			// A new project with nothing to show gets the placeholder name instead of an empty
 			// string.
 			if (IsNew && numberAndName == string.Empty)
-				return Sof.ProjectBase.NewProjectName;
+				return ProjectBase.NewProjectName;
 			return numberAndName;
 		}
 
@@ -367,7 +366,7 @@ namespace Dravidor.Cooperative.Business
 		}
 		protected void DAL_Delete(Guid id)
 		{
-			Sof.ProjectBase.DeleteProject(id);
+			ProjectBase.DeleteProject(id);
 		}
 
 		/// <summary>Gets the friendly name of the actual type.</summary>
