@@ -35,12 +35,12 @@ namespace Dravidor.Cooperative.Business
         {
             lock (GenericClass.s_cache)
             {
-                if (s_cache.TryGetValue(id, out GenericClass GenericClass))
-                    return GenericClass;
+                if (s_cache.TryGetValue(id, out GenericClass genericClass))
+                    return genericClass;
 
-                GenericClass = GetGenericClass(id);
-                GenericClass.s_cache[GenericClass.Id] = GenericClass;
-                return GenericClass;
+                genericClass = GetGenericClass(id);
+                GenericClass.s_cache[genericClass.Id] = genericClass;
+                return genericClass;
             }
         }
 
@@ -278,15 +278,15 @@ namespace Dravidor.Cooperative.Business
             {
                 // Single throws when no row has the id, so fetching an unknown id fails rather
                 // than returning an empty object.
-                var GenericClass = dc.GenericClasses.Single(c => c.Id == id);
-                this.m_id = GenericClass.Id;
-                this.m_name = GenericClass.Name;
+                var genericClass = dc.GenericClasses.Single(c => c.Id == id);
+                this.m_id = genericClass.Id;
+                this.m_name = genericClass.Name;
 
-                this.m_lastChanged = GenericClass.LastChanged;
+                this.m_lastChanged = genericClass.LastChanged;
 
                 // Properties are ordered by SortOrder; a property type with no categorical data
                 // type yields an empty name and IsFlags false.
-                var pps = GenericClass.GenericClassProperties
+                var pps = genericClass.GenericClassProperties
                     .Select(p => new { p, t = p.PropertyType })
                     .Select(c => new { c.p, c.t, d = c.t.CategoricalDataType })
                     .Select(c => new { c.p, c.t, c.d, u = c.t.UnitType })

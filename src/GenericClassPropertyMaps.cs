@@ -11,9 +11,9 @@ namespace Dravidor.Cooperative.Business
         {
             // Linear search that returns the first entry with a matching id, or null when there is
             // none.
-            foreach (GenericClassPropertyMap GenericClassPropertyMap in this)
-                if (GenericClassPropertyMap.PropertyTypeId == propertyTypeId)
-                    return GenericClassPropertyMap;
+            foreach (GenericClassPropertyMap genericClassPropertyMap in this)
+                if (genericClassPropertyMap.PropertyTypeId == propertyTypeId)
+                    return genericClassPropertyMap;
 
             return null;
         }

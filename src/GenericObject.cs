@@ -317,9 +317,9 @@ namespace Dravidor.Cooperative.Business
     /// Moves an object straight in the database; an object already loaded in memory keeps its old
     /// ParentGenericObjectId until it is fetched again.
     /// </summary>
-    public static void UpdateParentGenericObjectId(Guid id, Guid newGenericObjectParentGenericObjectId)
+    public static void UpdateParentGenericObjectId(Guid id, Guid newParentGenericObjectId)
     {
-      CommandUpdateParentGenericObjectId.Execute(id, newGenericObjectParentGenericObjectId);      
+      CommandUpdateParentGenericObjectId.Execute(id, newParentGenericObjectId);      
     }
   }
 }

@@ -80,11 +80,11 @@ namespace Dravidor.Cooperative.Business
 
         internal void ResetValues()
         {
-            using (var enumertor = GetEnumerator())
+            using (var enumerator = GetEnumerator())
             {
-                while (enumertor.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    GenericObjectProperty genericObjectProperty = enumertor.Current;
+                    GenericObjectProperty genericObjectProperty = enumerator.Current;
                     genericObjectProperty.ResetValue();
                 }
             }
@@ -113,11 +113,11 @@ namespace Dravidor.Cooperative.Business
             AllowRemove = true;
 
             var dictionary = new Dictionary<Guid, GenericObjectProperty>();
-            using (var enumertor = GetEnumerator())
+            using (var enumerator = GetEnumerator())
             {
-                while (enumertor.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    GenericObjectProperty gop = enumertor.Current;
+                    GenericObjectProperty gop = enumerator.Current;
                     dictionary[gop.PropertyTypeId] = gop;
                 }
             }

@@ -38,9 +38,9 @@ namespace Dravidor.Cooperative.Business
     /// </summary>
     protected override object AddNewCore()
     {
-      var info = PropertyType.NewPropertyType();
-      Add(info);
-      return info;
+      var propertyType = PropertyType.NewPropertyType();
+      Add(propertyType);
+      return propertyType;
     }
 
     #endregion

@@ -83,9 +83,9 @@ namespace Dravidor.Cooperative.Business
 						u.Name
 					});
 
-				foreach (var criteria in qry)
+				foreach (var item in qry)
 				{
-					var unitTypeInfo = DataPortal.FetchChild<UnitTypeInfo>(criteria.Id, criteria.Name);
+					var unitTypeInfo = DataPortal.FetchChild<UnitTypeInfo>(item.Id, item.Name);
 					Add(unitTypeInfo);
 				}
 				IsReadOnly = true;
