@@ -294,8 +294,8 @@ namespace Dravidor.Cooperative.Business
 		{            
             // Every character in this set is rejected in a number, since the number may become
             // part of a folder path.
-            if(value.IndexOfAny("\\/:;,*?<>|=\"`".ToCharArray()) >= 0)
-                context.AddErrorResultStringContainsInvalidChar(propertyInfo, "\\ / : ; , * ? < > | = \" `");
+            if(value.IndexOfAny(ProjectBase.ILLEGAL_CHAR.ToCharArray()) >= 0)
+                context.AddErrorResultStringContainsInvalidChar(propertyInfo, ProjectBase.ILLEGAL_CHAR_WITH_SPACES);
 		}
 
 		protected string m_number = string.Empty;
