@@ -115,9 +115,6 @@ namespace Dravidor.Cooperative.Business
     /// </summary>
     public string ToValue(long code)
     {
-      CategoricalDataTypeValues     catDataTypeValues;
-
-      catDataTypeValues = Values;
       // For a plain type, an exact match is required and an unknown code gives an empty string.
       if (!m_isFlags)
         return GetValue(code);
@@ -129,8 +126,7 @@ namespace Dravidor.Cooperative.Business
         if (code.IsFlagged(catDataTypeValue.Code))
           slValues.Add(catDataTypeValue.Value);
       }
-      string          value = string.Join(", ", slValues.ToArray());
-      return          value;
+      return string.Join(", ", slValues.ToArray());
     }
 
     /// <summary>
@@ -211,7 +207,7 @@ namespace Dravidor.Cooperative.Business
     {
       // Loaded lazily. A new object gets an empty list on first access, while a fetch fills it up
       // front.
-      get { return LazyGetProperty(ValuesProperty, (CategoricalDataTypeValues.NewCategoricalDataTypeValues)); }
+      get { return LazyGetProperty(ValuesProperty, CategoricalDataTypeValues.NewCategoricalDataTypeValues); }
     }
 
     #endregion

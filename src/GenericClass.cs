@@ -387,7 +387,7 @@ namespace Dravidor.Cooperative.Business
 
             using (var dcman = Csla.Data.EntityFrameworkCore.DbContextManager<EfDbContext>.GetManager(ConnectionStringHelper.ConnectionString))
             {
-                DbContextExtensions.DeleteByPK<Dravidor.Cooperative.DalEf.GenericClass>(dcman.DbContext, id);
+                dcman.DbContext.DeleteByPK<Dravidor.Cooperative.DalEf.GenericClass>(id);
             }
         }
         #endregion

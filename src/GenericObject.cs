@@ -152,10 +152,9 @@ namespace Dravidor.Cooperative.Business
 
     private void Child_Fetch(EfDbContext db, Guid id)
     {
-      var dbo = db.GenericObjects;
       // Single throws when no object has this id, so fetching a deleted or unknown id fails rather
       // than returning an empty object.
-      var result = (from o in dbo
+      var result = (from o in db.GenericObjects
                     select new { o, c = o.GenericClass })
                     .Where(h => h.o.Id == id)
                     .Select(h => new { GenericObject = h.o, GenericClassName = h.c.Name }).Single();

@@ -135,7 +135,7 @@ namespace Dravidor.Cooperative.Business
 			get
 			{
 				GenericObjectProperties parent = GenericObjectProperties;
-				return parent == null ? (GenericObject)null : parent.GenericObject;
+				return parent == null ? null : parent.GenericObject;
 			}
 		}
 
@@ -348,8 +348,7 @@ namespace Dravidor.Cooperative.Business
 			switch (PropertyTypeDataType)
 			{
 				case DataTypeEnum.Categorical:
-					var dataTypeId = CategoricalDataTypeId;
-					CategoricalDataType categoricalDataType = CategoricalDataType.GetCategoricalDataType(dataTypeId);
+					CategoricalDataType categoricalDataType = CategoricalDataType.GetCategoricalDataType(CategoricalDataTypeId);
 					value = categoricalDataType.ToValue(m_integerValue);
 					break;
 

@@ -79,8 +79,6 @@ namespace Dravidor.Cooperative.Business
 				// usually runs once.
 				var genericObjectIds2DList = GuidArraySplitter.SplitIfGT2000(criteria.GenericObjectIds);
 
-				var db = dbContextManager.DbContext;
-
 				foreach (var genericObjectIdsSubArray in genericObjectIds2DList) // most probably will iterate just ONCE; but not always.. hence 2D
 				{
 					foreach (var genericObjectId in genericObjectIdsSubArray)

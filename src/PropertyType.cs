@@ -116,8 +116,7 @@ namespace Dravidor.Cooperative.Business
 
       // Names must be unique, which lets PropertyTypes.GetPropertyType(string) return the first
       // match.
-      var arg = new UniqueValueRule<string>(NameProperty);
-      BusinessRules.AddRule(arg);
+      BusinessRules.AddRule(new UniqueValueRule<string>(NameProperty));
 
       BusinessRules.AddRule(new CategoricalDataTypeIdRule {PrimaryProperty = CategoricalDataTypeIdProperty});
     }
