@@ -10,7 +10,7 @@ namespace Dravidor.Cooperative.Business
 {
 	public class IdentityMap
 	{
-		#region Business Meth.I
+		#region Business Methods
 
 		public static Guid GetNewId(IdentityMapType idType, int oldId)
 		{
@@ -41,7 +41,7 @@ namespace Dravidor.Cooperative.Business
 			private static String s_cacheConnectionString;
 			private static readonly object s_cacheLock = new object();
 
-			#region Factory Meth.I
+			#region Factory Methods
 
 			public static Guid Execute(int idType, int oldId, string connectionString)
 			{

@@ -15,7 +15,7 @@ namespace Dravidor.Cooperative.Business
 	[Serializable]
 	public class JobList : SelectableReadOnlyListBase<JobList, JobInfo>, IHasProjectId
 	{
-		#region Business Meth.I
+		#region Business Methods
 
 		private Guid m_projectId;
 		public Guid ProjectId { get { return m_projectId; } }
@@ -45,7 +45,7 @@ namespace Dravidor.Cooperative.Business
 
 		#endregion
 
-		#region Factory Meth.I
+		#region Factory Methods
 
 		public static JobList GetList()
 		{
