@@ -164,18 +164,18 @@ namespace Dravidor.Cooperative.Business
       var genericObjectProperties = result.GenericObject.GenericObjectProperties.OrderBy(p => p.GenericClassProperty.SortOrder).ToArray();
       var genericClassProperties = result.GenericObject.GenericClass.GenericClassProperties
         .Select(p => new { p, t = p.PropertyType })
-        .Select(c => new { c, d = c.t.CategoricalDataType })
-        .Select(c => new { c, u = c.c.t.UnitType })
-        .OrderBy(c => c.c.c.p.SortOrder)
+        .Select(c => new { c.p, c.t, d = c.t.CategoricalDataType })
+        .Select(c => new { c.p, c.t, c.d, u = c.t.UnitType })
+        .OrderBy(c => c.p.SortOrder)
         .Select(c => new GenericClassPropertyData
         {
-          GenericClassProperty = c.c.c.p,
-          PropertyTypeId = c.c.c.t.Id,
-          PropertyTypeDataType = (DataTypeEnum)c.c.c.t.DataType,
-          PropertyTypeName = c.c.c.t.Name,
-          CategoricalDataTypeId = c.c.c.t.CategoricalDataTypeId,
-          CategoricalDataTypeName = c.c.d != null ? c.c.d.Name : string.Empty,
-          CategoricalDataTypeIsFlags = c.c.d != null ? c.c.d.IsFlags : false,
+          GenericClassProperty = c.p,
+          PropertyTypeId = c.t.Id,
+          PropertyTypeDataType = (DataTypeEnum)c.t.DataType,
+          PropertyTypeName = c.t.Name,
+          CategoricalDataTypeId = c.t.CategoricalDataTypeId,
+          CategoricalDataTypeName = c.d != null ? c.d.Name : string.Empty,
+          CategoricalDataTypeIsFlags = c.d != null ? c.d.IsFlags : false,
           UnitTypeName = c.u.Name,
           UnitTypeSymbol = c.u.Symbol
         })
