@@ -29,7 +29,7 @@ namespace Dravidor.Cooperative.Business
 
 		public static Guid GetNewId(int idType, int oldId, string connectionString)
 		{
-			return CommandGetNewId.Execute((int)idType, oldId, connectionString);
+			return CommandGetNewId.Execute(idType, oldId, connectionString);
 		}
 
 		#endregion
@@ -115,10 +115,10 @@ namespace Dravidor.Cooperative.Business
 
 
 					Guid newId;
-					String key2 = GetKey(IdType, OldId);
+					String requestedKey = GetKey(IdType, OldId);
 					// An unmapped pair is not an error: TryGetValue leaves newId as Guid.Empty and
 					// that is returned.
-					s_cache.TryGetValue(key2, out newId);
+					s_cache.TryGetValue(requestedKey, out newId);
 					Result = newId;
 				}
 			}
