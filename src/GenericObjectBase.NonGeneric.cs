@@ -20,7 +20,7 @@ namespace Dravidor.Cooperative.Business
         {
             switch (type)
             {
-                case 0: return ProjectGenericObject.GetProjectGenericObject(id);
+                case (int)GenericObjectType.Project: return ProjectGenericObject.GetProjectGenericObject(id);
             }
 
             return null;
@@ -30,7 +30,7 @@ namespace Dravidor.Cooperative.Business
         {
             switch (type)
             {
-                case 0: return await ProjectGenericObject.GetProjectGenericObjectAsync(id);
+                case (int)GenericObjectType.Project: return await ProjectGenericObject.GetProjectGenericObjectAsync(id);
             }
 
             return null;
@@ -40,7 +40,7 @@ namespace Dravidor.Cooperative.Business
         {
             switch (type)
             {
-                case 0: return ProjectGenericObject.NewProjectGenericObject(parentId, genericClass, parentGenericObjectId);
+                case (int)GenericObjectType.Project: return ProjectGenericObject.NewProjectGenericObject(parentId, genericClass, parentGenericObjectId);
             }
             return null;
         }

@@ -167,7 +167,7 @@ namespace Dravidor.Cooperative.Business
         {
             switch (parent.Type)
             {
-                case 0: return GetListByProject(parent.Id);
+                case (int)GenericObjectType.Project: return GetListByProject(parent.Id);
             }
             return null;
         }

@@ -99,7 +99,7 @@ namespace Dravidor.Cooperative.Business
 		{
 			get
 			{
-				return UnitTypeName != "(None)";
+				return UnitTypeName != UnitType.NONE;
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace Dravidor.Cooperative.Business
 		/// <summary>
 		/// Type is always 0 for project records and ParentId is the project id.
 		/// </summary>
-		public override int Type { get { return 0; } }
+		public override int Type { get { return (int)GenericObjectType.Project; } }
 		public override Guid ParentId { get { return m_projectId; } }
 
 		#region Factory Methods
