@@ -434,8 +434,8 @@ namespace Dravidor.Cooperative.Business
                     var projectQuery = context.ProjectBases.Where(p => p.Id == Id);
                     // The stored integer is cast to FolderTypeAF inside the projection; Single
                     // throws for an unknown id.
-                    var item2 = projectQuery.Select(p => new { FolderType = (FolderTypeAF)p.FolderType, p.Folder }).Single();
-                    Result = new FolderAF(item2.FolderType, item2.Folder);
+                    var item = projectQuery.Select(p => new { FolderType = (FolderTypeAF)p.FolderType, p.Folder }).Single();
+                    Result = new FolderAF(item.FolderType, item.Folder);
                 }
             }
         }
