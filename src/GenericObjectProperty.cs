@@ -9,7 +9,6 @@ using System.Linq;
 using Csla.Data.EntityFrameworkCore;
 using Dravidor.Business.Csla;
 using Microsoft.EntityFrameworkCore;
-using sc = Dravidor.Cooperative.Business.StringsScb;
 
 namespace Dravidor.Cooperative.Business
 {

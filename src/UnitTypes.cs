@@ -86,7 +86,7 @@ namespace Dravidor.Cooperative.Business
 		/// </summary>
 		public override string ToString()
 		{
-			return Dravidor.Cooperative.Business.StringsLorvira.UnitTypes;
+			return StringsLorvira.UnitTypes;
 		}
 
 		#endregion Business Methods
