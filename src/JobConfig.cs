@@ -140,18 +140,18 @@ namespace Dravidor.Cooperative.Business
                     // Pairs each job with its project so one query reads both folder settings; the
                     // project columns feed the jobs-folder path.
                     var pJob = ctx.DbContext.JobBases.Select(j => new { j, p = j.ProjectBase })
-                        .Where(h0 => h0.j.Id == Id);
-                    var data = pJob.Select(h0 => new
+                        .Where(row => row.j.Id == Id);
+                    var data = pJob.Select(row => new
                     {
-                        h0.j.Id,
-                        h0.j.ProjectId,
-						h0.j.Number,
-						h0.j.Name,
-						h0.j.InternalName,
-						FolderType = (FolderTypeARF)h0.j.FolderType,
-                        h0.j.Folder,
-                        ProjectFolderType = (FolderTypeAF)h0.p.FolderType,
-                        ProjectFolder = h0.p.Folder, h0.p.JobsFolder
+                        row.j.Id,
+                        row.j.ProjectId,
+						row.j.Number,
+						row.j.Name,
+						row.j.InternalName,
+						FolderType = (FolderTypeARF)row.j.FolderType,
+                        row.j.Folder,
+                        ProjectFolderType = (FolderTypeAF)row.p.FolderType,
+                        ProjectFolder = row.p.Folder, row.p.JobsFolder
                     }).Single();
                     Result = new JobConfig(data.Id, data.ProjectId,
 						data.Number, data.Name, data.InternalName,
