@@ -93,7 +93,7 @@ namespace Dravidor.Cooperative.Business
             Id = id;
             GenericClassId = genericClassId;
             Name = name;
-            // With the String kind and an empty value, GetValueString returns an empty string, so
+            // With the Text kind and an empty value, GetValueString returns an empty string, so
             // the fallback overload shows its fallback text.
             PropertyTypeDataType = DataTypeEnum.Text;
             StringValue = string.Empty;

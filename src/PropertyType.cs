@@ -15,7 +15,7 @@ using Dravidor.Data.Ef;
 namespace Dravidor.Cooperative.Business
 {
   /// <summary>
-  /// Editable child of PropertyTypes. A DataType of Empty marks the type as categorical, and then
+  /// Editable child of PropertyTypes. A DataType of Categorical marks the type as categorical, and then
   /// CategoricalDataTypeId must name the categorical type.
   /// </summary>
   [Serializable]
@@ -48,7 +48,7 @@ namespace Dravidor.Cooperative.Business
       set
       {
         SetProperty(DataTypeProperty, ref m_dataType, value);
-        // Leaving Empty clears the categorical id, so a basic data type never keeps a stale
+        // Leaving Categorical clears the categorical id, so a basic data type never keeps a stale
         // category.
         if (m_dataType != DataTypeEnum.Categorical)
           CategoricalDataTypeId = Guid.Empty;
@@ -71,7 +71,7 @@ namespace Dravidor.Cooperative.Business
       {
         if (m_categoricalDataTypeId == value)
           return;
-        // A non-empty id is ignored unless DataType is Empty. Clearing to Guid.Empty is always
+        // A non-empty id is ignored unless DataType is Categorical. Clearing to Guid.Empty is always
         // accepted, which is what the DataType setter relies on.
         if (m_dataType != DataTypeEnum.Categorical && value.IsNotEmpty())
           return;
@@ -121,7 +121,7 @@ namespace Dravidor.Cooperative.Business
       BusinessRules.AddRule(new CategoricalDataTypeIdRule {PrimaryProperty = CategoricalDataTypeIdProperty});
     }
     /// <summary>
-    /// Marks CategoricalDataTypeId as required only while DataType is Empty. For basic data types
+    /// Marks CategoricalDataTypeId as required only while DataType is Categorical. For basic data types
     /// it checks nothing.
     /// </summary>
     class CategoricalDataTypeIdRule : BusinessRule
