@@ -616,11 +616,11 @@ namespace Dravidor.Cooperative.Business
                 // name is left as is.
                 if (string.IsNullOrEmpty(siteConfigurationName)) return false;
 
-                var list = SiteConfigurationFolderList.Instance.GetSiteConfigurationFolderInfo(
+                var siteConfigurationFolderInfo = SiteConfigurationFolderList.Instance.GetSiteConfigurationFolderInfo(
                     siteConfigurationName, m_siteFolderName);
-                if (list == null) return false;
+                if (siteConfigurationFolderInfo == null) return false;
 
-                string siteFolder = list.Folder;
+                string siteFolder = siteConfigurationFolderInfo.Folder;
 
                 // Scan for a relative path
                 string relativeFilePath;
