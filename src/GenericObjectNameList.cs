@@ -234,14 +234,14 @@ namespace Dravidor.Cooperative.Business
                     // HasProperty false and shows an empty string.
                     if (p == null)
                     {
-						var item2 = Csla.DataPortal.FetchChild<GenericObjectNameInfo>(item.Id, item.GenericClassId, item.Name);
-						Add(item2);
+						var info = Csla.DataPortal.FetchChild<GenericObjectNameInfo>(item.Id, item.GenericClassId, item.Name);
+						Add(info);
 					}
                     else
                     {
-						var item2 = Csla.DataPortal.FetchChild<GenericObjectNameInfo>(
+						var info = Csla.DataPortal.FetchChild<GenericObjectNameInfo>(
 							item.Id, item.GenericClassId, item.Name, p.DataType, p.BoolValue, p.IntegerValue, p.DecimalValue, p.StringValue, p.DateTimeValue, p.GuidValue);
-						Add(item2);
+						Add(info);
 					}
 				}
 
